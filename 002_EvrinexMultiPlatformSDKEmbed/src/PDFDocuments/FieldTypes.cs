@@ -1,0 +1,41 @@
+namespace Evrinex.MultiPlatformSDK.Embed.PDFDocuments
+{
+    /// <summary>
+    /// Possible AcroForm field types supported in PDFDesigner.
+    /// </summary>
+    public enum FieldTypes : int
+    {
+        /// <summary>
+        /// The AcroForm field is a button.
+        /// </summary>
+        Button = 1,
+        /// <summary>
+        /// The AcroForm field is a checkbox.
+        /// </summary>
+        CheckBox = 2,
+        /// <summary>
+        /// The AcroForm field is a radio button.
+        /// </summary>
+        RadioButton = 3,
+        /// <summary>
+        /// The AcroForm field is a textbox.
+        /// </summary>
+        TextBox = 4,
+        /// <summary>
+        /// The AcroForm field is a listbox.
+        /// </summary>
+        ListBox = 5,
+        /// <summary>
+        /// The AcroForm field is a combobox (dropdown menu).
+        /// </summary>
+        ComboBox = 6,
+        /// <summary>
+        /// The AcroForm field is a signature widget containing a valid digital signature.
+        /// </summary>
+        SignedSignature = 8,
+        /// <summary>
+        /// The AcroForm field is a signature widget that does not contain digital signature.
+        /// </summary>
+        UnsignedSignature = 9
+    }
+}
