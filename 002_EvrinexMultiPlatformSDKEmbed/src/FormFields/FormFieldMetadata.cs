@@ -1,44 +1,6 @@
 namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 {
     /// <summary>
-    /// Visibility options
-    /// </summary>
-    public enum VisibilityOptions
-    {
-        /// <summary>
-        /// shown
-        /// </summary>
-        Visible = 0,
-        /// <summary>
-        /// hidden
-        /// </summary>
-        Hidden,
-        /// <summary>
-        /// visible but doesn't print
-        /// </summary>
-        VisibleButDoesNotPrint,
-        /// <summary>
-        /// hidden but print
-        /// </summary>
-        HiddenButPrintable
-    }
-
-    /// <summary>
-    /// Orientation options
-    /// </summary>
-    public enum OrientationOptions
-    {
-        /// <summary>
-        /// no rotation
-        /// </summary>
-        Portrait,
-        /// <summary>
-        /// in 90 degrees
-        /// </summary>
-        Landscape
-    }
-
-    /// <summary>
     /// Holds the form field metainformation
     /// </summary>
     internal class FormFieldMetadata : IFormFieldMetadata
@@ -171,7 +133,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
         /// </summary>
         public OrientationOptions Orientation
         {
-            // An unset field reads as Portrait, the first member with the implicit value zero.
+            // An unset field reads as ZeroDegrees, the member with the value zero.
             get { return _orientationOptions; }
             set { _orientationOptions = value; }
         }

@@ -3,20 +3,6 @@ using System.Drawing;
 namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 {
     /// <summary>
-    /// Border stype for form field
-    /// </summary>
-    public enum BorderStyles
-    {
-        /// <summary>
-        /// None is the first member and the default that FormFieldStyle uses, so a new style draws
-        /// no border until one is chosen.
-        /// </summary>
-        None,
-        Underline,
-        Box
-    }
-
-    /// <summary>
     /// Holds the PDF form field style
     /// </summary>
     internal class FormFieldStyle : IFormFieldStyle
@@ -32,7 +18,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
         /// <summary>
         /// style of the border
         /// </summary>
-        private BorderStyles _borderStyle = BorderStyles.None;
+        private BorderStyles _borderStyle = BorderStyles.Solid;
         /// <summary>
         /// background color of the form field
         /// </summary>

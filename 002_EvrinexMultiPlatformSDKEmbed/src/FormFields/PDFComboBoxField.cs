@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Evrinex.MultiPlatformSDK.Embed.PDFDocuments;
-using Evrinex.MultiPlatformSDK.Embed.PDFDocuments.Metadata;
 using iTextSharp.text.pdf.security;
 using Rectangle = iTextSharp.text.Rectangle;
 

@@ -363,11 +363,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
 
-                // Unknown means no field has this name yet, so it is treated as a new radio field.
+                // None means no field has this name yet, so it is treated as a new radio field.
                 // An existing field of another type rejects the add. An existing radio field means
                 // a widget is appended to it.
                 FieldTypesEx fieldType = _pdfDocument.GetFieldType(this.Metadata.FieldName);
-                if (fieldType == FieldTypesEx.Unknown)
+                if (fieldType == FieldTypesEx.None)
                 {
                     fieldType = FieldTypesEx.RadioButton;
                 }
@@ -1545,7 +1545,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
                 form = reader.AcroFields;
 
-                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.Unknown)
+                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.None)
                 {
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return false;
@@ -1610,7 +1610,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.Unknown)
+                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.None)
                 {
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return false;
@@ -1898,7 +1898,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
                 form = reader.AcroFields;
-                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.Unknown)
+                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.None)
                 {
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return null;
@@ -1993,7 +1993,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     _errorMessage = ERROR_MSG_FIELD_NAME_NULL_EMPTY_GET_VALUE;
                     return null;
                 }
-                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.Unknown)
+                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.None)
                 {
                     _errorMessage = ERROR_MSG_RADIO_BUTTON_DOES_NOT_EXISTS_GET_VALUE;
                     return null;

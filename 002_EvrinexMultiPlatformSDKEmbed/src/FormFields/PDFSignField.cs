@@ -9,6 +9,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
     using System.IO;
     using System.Linq;
     using System.Xml;
+    using Rectangle = iTextSharp.text.Rectangle;
 
     /// <summary>
     ///     <b>PDFSignField Class.</b>
@@ -211,7 +212,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 AcroFields acroFields = reader.AcroFields;
 
                 // For getting the Field Location in the Document
-                IList<AcroFields.FieldPosition> fieldPositionlist = acroFields.GetFieldPositions(fieldName);
+                IList<FieldPosition> fieldPositionlist = FieldPosition.GetFieldPositions(acroFields, fieldName);
 
                 // Only the first widget's page is used. When a name has several widgets, the rest
                 // are ignored here and in the block below.
@@ -229,7 +230,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 {
                     //if there are more than one field with the same name then it is possible to than 1 item in the list, 
                     //so I am only going to pick first one.
-                    AcroFields.FieldPosition fPos = fieldPositionlist[0];
+                    FieldPosition fPos = fieldPositionlist[0];
 
                     float startingX = fPos.position.Left;
                     // PDF user space puts the origin at the bottom-left of the page, while
@@ -542,7 +543,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         // the Lock dictionary below.
                         if (_xfa.XfaPresent)
                         {
-                            Dictionary<String, XmlNode> fieldList = ((XfaForm.Xml2Som)_xfa.TemplateSom).Name2Node;
+                            IDictionary<String, XmlNode> fieldList = ((XfaForm.Xml2Som)_xfa.TemplateSom).Name2Node;
                             string ReferenceNumber = string.Empty;
                             string lockActionType = string.Empty;
                             if (fieldList != null)
@@ -784,7 +785,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 // below by FieldExists.
                 FieldTypesEx fieldTypeExEx = _pdfDocument.GetFieldType(Metadata.FieldName);
 
-                if (fieldTypeExEx == FieldTypesEx.Blank)
+                if (fieldTypeExEx == FieldTypesEx.None)
                 {
                     fieldTypeExEx = FieldTypesEx.Signature;
                 }
@@ -1039,7 +1040,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 AcroFields acrofields = reader.AcroFields;
 
 
-                List<string> signedFields = acrofields.GetSignatureNames();
+                List<string> signedFields = new List<string>(acrofields.GetSignatureNames());
 
                 // Deletion is refused if any field in the document is signed, not just the named
                 // one, because a full rewrite would break those signatures.
@@ -1052,7 +1053,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
 
                 // Null and empty lists are both reported as no unsigned fields to delete.
-                List<string> blanksFields = acrofields.GetBlankSignatureNames();
+                List<string> blanksFields = new List<string>(acrofields.GetBlankSignatureNames());
 
                 if (blanksFields == null)
                 {

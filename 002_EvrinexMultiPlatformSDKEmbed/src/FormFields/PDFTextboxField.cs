@@ -192,9 +192,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
                 FieldTypesEx fType = _pdfDocument.GetFieldType(Metadata.FieldName);
-                // NotSupported is treated as an unused name, so a new text box may take it. Any
+                // None is an unused name, so a new text box may take it. Any
                 // other existing type blocks the add.
-                if (fType == FieldTypesEx.NotSupported)
+                if (fType == FieldTypesEx.None)
                 {
                     fType = FieldTypesEx.TextBox;
                 }
@@ -808,7 +808,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
                 pdfFormFields = pdfReader.AcroFields;
-                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.NotSupported)
+                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.None)
                 {
                     // Delete returns true even when the named field is not a text box. In that
                     // case nothing is removed.
@@ -888,7 +888,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
                 pdfFormFields = pdfReader.AcroFields;
-                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.NotSupported)
+                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.None)
                 {
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return false;
@@ -904,7 +904,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.NotSupported)
+                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.None)
                 {
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return false;
@@ -1019,7 +1019,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
                 pdfFormFields = pdfReader.AcroFields;
-                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.NotSupported)
+                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.None)
                 {
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return null;

@@ -321,7 +321,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 try
                 {
                     storeStream = new MemoryStream(_storeInfo.PFXData);
-                    pkcs12 = new Pkcs12Store(storeStream, _storeInfo.Password.ToCharArray());
+                    pkcs12 = new Pkcs12StoreBuilder().Build();
+                    pkcs12.Load(storeStream, _storeInfo.Password.ToCharArray());
                 }
                 catch
                 {
@@ -413,7 +414,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 }
 
                 AcroFields af = pdfReader.AcroFields;
-                List<String> names = af.GetSignatureNames();
+                List<String> names = new List<String>(af.GetSignatureNames());
 
                 // A field that already holds a signature cannot be signed again.
                 if (names.Contains(fieldName))
@@ -740,7 +741,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 _signatureInfo.SetSubFilter("adbe.pkcs7.detached");
                 dictionary.Put(PdfName.FT, PdfName.SIG);
                 _signatureInfo.SetFieldType("Sig");
-                dictionary.Put(PdfName.NAME, new PdfString(strName,"UnicodeBig"));
+                dictionary.Put(PdfName.Name, new PdfString(strName,"UnicodeBig"));
                 _signatureInfo.SignerName = strName;
                 dictionary.Put(PdfName.M, new PdfDate(sigDateTime));
                 _signatureInfo.SetSignDateTime(sigDateTime);
@@ -1006,9 +1007,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                     return false;
                 }
                 XfaForm xfaForm = new XfaForm(_pdfDocument.GetReader());
-                // The AcroFormFields list type leaves the document untouched, and this method then
+                // The None list type leaves the document untouched, and this method then
                 // just returns true.
-                if (signField.ReadOnlyFormFields.FieldListType != FieldListTypes.AcroFormFields)
+                if (signField.ReadOnlyFormFields.FieldListType != FieldListTypes.None)
                 {
                     if (signField.ReadOnlyFormFields.FieldListType == FieldListTypes.Include)
                     {
@@ -1330,7 +1331,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
 
                 // check if field name has already been signed
                 AcroFields af = pdfReader.AcroFields;
-                List<String> names = af.GetSignatureNames();
+                List<String> names = new List<String>(af.GetSignatureNames());
 
                 if (names.Contains(fieldName))
                 {
@@ -1466,7 +1467,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 _signatureInfo.SetSubFilter("adbe.pkcs7.detached");
                 dictionary.Put(PdfName.FT, PdfName.SIG);
                 _signatureInfo.SetFieldType("Sig");
-                dictionary.Put(PdfName.NAME, new PdfString(strName, "UnicodeBig"));
+                dictionary.Put(PdfName.Name, new PdfString(strName, "UnicodeBig"));
                 
                 _signatureInfo.SignerName = strName;
                 dictionary.Put(PdfName.M, new PdfDate(sigDateTime));
@@ -1717,7 +1718,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 try
                 {
                     storeStream = new MemoryStream(_storeInfo.PFXData);
-                    pkcs12 = new Pkcs12Store(storeStream, _storeInfo.Password.ToCharArray());
+                    pkcs12 = new Pkcs12StoreBuilder().Build();
+                    pkcs12.Load(storeStream, _storeInfo.Password.ToCharArray());
                 }
                 catch
                 {
@@ -1939,7 +1941,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 //     the Prop_Build Dictionary
                 PB = new PdfDictionary();
                 PdfDictionary App = new PdfDictionary();
-                App.Put(PdfName.NAME, new PdfName(app));
+                App.Put(PdfName.Name, new PdfName(app));
                 App.Put(new PdfName("OS"), new PdfString(operatingSystem));
                 App.Put(PdfName.R, new PdfNumber(revision));
                 App.Put(new PdfName("REx"), new PdfString(rex));
@@ -1949,7 +1951,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
 
                 PdfDictionary Filter = new PdfDictionary();
                 Filter.Put(new PdfName("Date"), new PdfString(timeDate));
-                Filter.Put(PdfName.NAME, new PdfName(app));
+                Filter.Put(PdfName.Name, new PdfName(app));
                 Filter.Put(PdfName.R, new PdfNumber(revision));
                 Filter.Put(PdfName.V, new PdfNumber(version));
                 PB.Put(PdfName.FILTER, Filter);                
@@ -1991,7 +1993,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 // Throws when the field has no signature dictionary or no ByteRange, and the catch
                 // below turns that into ERROR_MSG_BYTE_RANGE_READ.
                 PdfArray Br = (PdfArray)dictionary.Get(PdfName.BYTERANGE);
-                return Br.ArrayList;                
+                return new List<PdfObject>(Br.ArrayList);                
             }
             catch (ArgumentException ex)
             {

@@ -139,7 +139,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                 AcroFields acroFields = _pdfReader.AcroFields;
                 // A document with only signed fields, or no fields at all, is reported as an error
                 // with a null return, not as an empty list.
-                List<string> blankSignatures = acroFields.GetBlankSignatureNames();
+                List<string> blankSignatures = new List<string>(acroFields.GetBlankSignatureNames());
                 if (blankSignatures == null)
                 {
                     _errorMessage = ERROR_MSG_UNSIGNED_FIELDS_NOT_FOUND;
@@ -181,7 +181,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                 }
 
                 AcroFields acroFields = _pdfReader.AcroFields;
-                List<string> signatures = acroFields.GetSignatureNames();
+                List<string> signatures = new List<string>(acroFields.GetSignatureNames());
                 if (signatures == null)
                 {
                     _errorMessage = ERROR_MSG_SIGNED_FIELDS_NOT_FOUND;
@@ -752,7 +752,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                     return null;
                 }
 
-                PdfString signerName = (PdfString)sigDictionary.Get(PdfName.NAME);
+                PdfString signerName = (PdfString)sigDictionary.Get(PdfName.Name);
                 if (signerName == null)
                 {
                     _errorMessage = ERROR_MSG_SIGNER_NAME_FIELD_NOT_FOUND;
@@ -801,7 +801,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
             }
 
             propertyValue = null;
-            PdfString name = (PdfString)signatureDictionary.Get(PdfName.NAME);
+            PdfString name = (PdfString)signatureDictionary.Get(PdfName.Name);
             if (name != null)
             {
                 propertyValue = RemoveForwardSlash(name.ToUnicodeString());
