@@ -1,11 +1,14 @@
 #!/bin/bash
-# Builds everything and runs the tests under Mono; ends with "N passed, N failed".
+# Builds everything and runs the tests under Mono (the window tests under Xvfb when there is no display); ends with "N passed, N failed".
 set -e
 cd "$(dirname "$0")"
 dotnet build tests/Evrinex.MultiPlatformSDK.Embed.Tests -nologo -v q
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+export MONO_IOMAP=all
+display=()
+if [ -z "${DISPLAY:-}" ]; then display=(xvfb-run -a -s "-screen 0 1024x768x24"); fi
 status=0
-mono "$runner" tests/Evrinex.MultiPlatformSDK.Embed.Tests/bin/Debug/net48/Evrinex.MultiPlatformSDK.Embed.Tests.dll -xml tests/results.xml || status=$?
+timeout 1800 "${display[@]}" mono "$runner" tests/Evrinex.MultiPlatformSDK.Embed.Tests/bin/Debug/net48/Evrinex.MultiPlatformSDK.Embed.Tests.dll -xml tests/results.xml || status=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET
 runs = ET.parse('tests/results.xml').getroot().findall('assembly')

@@ -9,7 +9,6 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
     {
         private static readonly Dictionary<FieldTypes, string> FieldOfType = new Dictionary<FieldTypes, string>
         {
-            { FieldTypes.TextBox, "Text" },
             { FieldTypes.RadioButton, "Radio" },
             { FieldTypes.CheckBox, "Check" },
             { FieldTypes.ListBox, "List" },
@@ -23,6 +22,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
         {
             var document = new PDFDocument(TestPdfs.MakeFormPdf());
 
+            Assert.Equal(new[] { "Text", "Notes" }, document.GetFieldList(FieldTypes.TextBox));
             foreach (var pair in FieldOfType)
             {
                 Assert.Equal(new[] { pair.Value }, document.GetFieldList(pair.Key));
@@ -47,7 +47,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             Assert.Equal("Bad user password", Assert.ThrowsAny<Exception>(() => new PDFDocument(pdf, "wrong")).Message);
 
             var document = new PDFDocument(pdf, TestPdfs.Password);
-            Assert.Equal(new[] { "Text" }, document.GetFieldList(FieldTypes.TextBox));
+            Assert.Equal(new[] { "Text", "Notes" }, document.GetFieldList(FieldTypes.TextBox));
             Assert.Equal(new[] { "SignedSig", "UnsignedSig" }, document.GetFieldList(FieldTypes.UnsignedSignature));
             Assert.False(document.DocumentChangesAllowed);
             Assert.False(document.FormFieldFillingAllowed);

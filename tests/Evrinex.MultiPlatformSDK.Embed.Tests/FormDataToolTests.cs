@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using pDoc_FormData_Tool;
+using Xunit;
+
+namespace Evrinex.MultiPlatformSDK.Embed.Tests
+{
+    /// <summary>
+    /// Drives the tool's main window as its Browse button does; needs an X display (Xvfb).
+    /// </summary>
+    public class FormDataToolTests
+    {
+        private static object Member(frmpDocFormDataTool form, string name)
+        {
+            return typeof(frmpDocFormDataTool).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        [Fact]
+        public void ListsFieldsInTypeOrderAndSavesThemAsXml()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "FormDataToolListing.pdf");
+            File.WriteAllBytes(path, TestPdfs.MakeFormPdf());
+            using (var form = new frmpDocFormDataTool())
+            {
+                typeof(frmpDocFormDataTool).GetField("_pdfPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, path);
+                typeof(frmpDocFormDataTool).GetMethod("OpenPDFFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { path });
+
+                var rows = ((ListView)Member(form, "lvwFormFieldInfo")).Items.Cast<ListViewItem>()
+                    .Select(item => string.Join("|", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text))).ToArray();
+                Assert.Equal(new[]
+                {
+                    "1|Text|Text Box|Hello|",
+                    "2|Notes|Text Box (Multiline)||",
+                    "3|Radio|Radio Button|Off|One",
+                    "4|Check|Check Box|Off|Yes",
+                    "5|List|List Box|A|A, B",
+                    "6|Combo|Combo Box|A|A, B",
+                    "7|SignedSig|Signature|Signed Signature|Test Signer",
+                    "8|UnsignedSig|Signature|Unsigned Signature|",
+                }, rows);
+                Assert.Equal(path, ((TextBox)Member(form, "txtPDFPath")).Text);
+
+                string xmlPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "pDoc FormData Tool", "FormDataToolListing.xml");
+                var saved = XDocument.Load(xmlPath).Root.Elements("Field")
+                    .Select(field => string.Join("|", field.Elements().Select(element => element.Name + "=" + element.Value))).ToArray();
+                Assert.Equal(8, saved.Length);
+                Assert.Equal("FieldName=SignedSig|FieldType=Signature|FieldValue=Signed Signature|FieldOptions=Test Signer", saved[6]);
+            }
+        }
+    }
+}
