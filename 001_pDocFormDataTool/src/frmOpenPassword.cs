@@ -25,7 +25,7 @@ namespace pDoc_FormData_Tool
 			this.lblPassword.Location = new System.Drawing.Point(12, 15);
 			this.lblPassword.Name = "lblPassword";
 			this.lblPassword.TabIndex = 0;
-			this.lblPassword.Text = "This document is password protected. Enter the password:";
+			this.lblPassword.Text = "Document password:";
 			// 
 			// txtPassword
 			// 

@@ -451,7 +451,7 @@ namespace pDoc_FormData_Tool
                 _fieldInfoElement = _xmlDoc.CreateElement("FieldInfo");
                 List<string> fieldList = null;
                 // Clears the previous document's rows so numbering restarts at 1.
-                foreach (ListViewItem item in lvwFormFieldInfo.Items)
+                foreach (ListViewItem item in new System.Collections.ArrayList(lvwFormFieldInfo.Items))
                 {
                     item.Remove();
                 }

@@ -27,7 +27,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             using (var form = new frmpDocFormDataTool())
             {
                 typeof(frmpDocFormDataTool).GetField("_pdfPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, path);
-                typeof(frmpDocFormDataTool).GetMethod("OpenPDFFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { path });
+                // Opened twice: the second listing replaces the first and numbers from 1 again.
+                for (int open = 0; open < 2; open++)
+                {
+                    typeof(frmpDocFormDataTool).GetMethod("OpenPDFFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { path });
+                }
 
                 var rows = ((ListView)Member(form, "lvwFormFieldInfo")).Items.Cast<ListViewItem>()
                     .Select(item => string.Join("|", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text))).ToArray();
