@@ -1550,7 +1550,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
         {
             // This resets the text-box options to their defaults: left aligned, no limits, single
             // line, no password and scrolling off. ClearAll then clears the shared field data.
-            _defaultValue = null;
+            _defaultValue = string.Empty;
             _textAlignOpttions = TextAlignOptions.Left;
             _combCharacters = 0;
             _characterLimit = 0;
