@@ -8,7 +8,7 @@ export MONO_IOMAP=all
 display=()
 if [ -z "${DISPLAY:-}" ]; then display=(xvfb-run -a -s "-screen 0 1024x768x24"); fi
 status=0
-timeout 1800 "${display[@]}" mono "$runner" tests/Evrinex.MultiPlatformSDK.Embed.Tests/bin/Debug/net48/Evrinex.MultiPlatformSDK.Embed.Tests.dll -xml tests/results.xml || status=$?
+timeout 1800 "${display[@]}" mono "$runner" tests/Evrinex.MultiPlatformSDK.Embed.Tests/bin/Debug/net48/Evrinex.MultiPlatformSDK.Embed.Tests.dll -noshadow -xml tests/results.xml || status=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET
 runs = ET.parse('tests/results.xml').getroot().findall('assembly')

@@ -105,25 +105,42 @@ public static class PdfAnnotationExtensions
 }
 
 /// <summary>
-/// The iTextSharp 5 rendering modes, as the values of iTextSharp.LGPLv2.Core.
+/// The iTextSharp 5 rendering modes, as the values of iTextSharp.LGPLv2.Core. It has no mode for the
+/// graphic alone: GRAPHIC is a value of its own, and PreClose draws the signature graphic as the
+/// whole appearance with no text.
 /// </summary>
 public sealed class RenderingModes
 {
+    internal const PdfSignatureAppearance.SignatureRender Graphic = (PdfSignatureAppearance.SignatureRender)(-1);
+
     public PdfSignatureAppearance.SignatureRender DESCRIPTION => PdfSignatureAppearance.SignatureRender.Description;
-    public PdfSignatureAppearance.SignatureRender GRAPHIC => PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
+    public PdfSignatureAppearance.SignatureRender GRAPHIC => Graphic;
     public PdfSignatureAppearance.SignatureRender GRAPHIC_AND_DESCRIPTION => PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
 }
 
 public static class PdfSignatureAppearanceExtensions
 {
+    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<PdfSignatureAppearance, object> GraphicOnly =
+        new System.Runtime.CompilerServices.ConditionalWeakTable<PdfSignatureAppearance, object>();
+
     extension(PdfSignatureAppearance appearance)
     {
         public static RenderingModes RenderingMode => new RenderingModes();
 
         public PdfSignatureAppearance.SignatureRender SignatureRenderingMode
         {
-            get { return appearance.Render; }
-            set { appearance.Render = value; }
+            get { return GraphicOnly.TryGetValue(appearance, out _) ? RenderingModes.Graphic : appearance.Render; }
+            set
+            {
+                GraphicOnly.Remove(appearance);
+                if (value == RenderingModes.Graphic)
+                {
+                    GraphicOnly.Add(appearance, null);
+                    value = PdfSignatureAppearance.SignatureRender.Description;
+                }
+
+                appearance.Render = value;
+            }
         }
 
         public Stream GetRangeStream()
@@ -133,6 +150,12 @@ public static class PdfSignatureAppearanceExtensions
 
         public void PreClose(Dictionary<PdfName, int> exclusionSizes)
         {
+            if (GraphicOnly.TryGetValue(appearance, out _))
+            {
+                appearance.Image = appearance.SignatureGraphic;
+                appearance.Layer2Text = "";
+            }
+
             appearance.PreClose(new NullValueDictionary<PdfName, int>(exclusionSizes));
         }
     }

@@ -1524,8 +1524,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 sap.Close(dic2);
                 #endregion
 
-                // set output buffer
+                // set output buffer; PostSign writes the signature into these prepared bytes
                 contentHash = output.ToArray();
+                _pdfDocument.UpdateBytes(contentHash);
 
             }
             catch (Exception ex)

@@ -1,0 +1,271 @@
+using System;
+using System.IO;
+using System.Linq;
+using Evrinex.MultiPlatformSDK.Embed.FormFields;
+using Evrinex.MultiPlatformSDK.Embed.PDFDocuments;
+using Evrinex.MultiPlatformSDK.Embed.PDFSigner;
+using Evrinex.MultiPlatformSDK.Embed.PDFSigner.SignatureAppearance;
+using Evrinex.MultiPlatformSDK.Embed.PDFSignatureDictionaries;
+using Evrinex.MultiPlatformSDK.Embed.PDFVerfier;
+using Org.BouncyCastle.Crypto;
+using Xunit;
+
+namespace Evrinex.MultiPlatformSDK.Embed.Tests
+{
+    public class SigningTests
+    {
+        /// <summary>
+        /// A blank page with the unsigned signature fields "Sig1" and "Sig2".
+        /// </summary>
+        public static PDFDocument MakeSignableDocument()
+        {
+            var document = new PDFDocument(TestPdfs.MakeBlankPdf());
+            foreach (var (name, y) in new[] { ("Sig1", 100f), ("Sig2", 300f) })
+            {
+                var field = new PDFSignField(document);
+                field.Metadata.FieldName = name;
+                field.Metadata.PageNumber = 1;
+                field.Metadata.StartingX = 50;
+                field.Metadata.StartingY = y;
+                field.Metadata.Width = 240;
+                field.Metadata.Height = 80;
+                Assert.True(field.Add(), field.ErrorMessage);
+            }
+
+            return document;
+        }
+
+        public static PDFSign NewSigner(PDFDocument document, byte[] pfx)
+        {
+            var sign = new PDFSign(document);
+            sign.Store.StoreType = StoreTypes.PFX;
+            sign.Store.PFXData = pfx;
+            sign.Store.Password = TestPdfs.Password;
+            sign.Signature.SignerName = "Alice Signer";
+            sign.Signature.Reason = "Approval";
+            sign.Signature.Location = "Berlin";
+            sign.Appearance.ShowSignerName = true;
+            sign.Appearance.ShowReason = true;
+            sign.Appearance.ShowLocation = true;
+            return sign;
+        }
+
+        public static byte[] ValidPfx()
+        {
+            return TestPdfs.MakePfx("Alice Signer", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(1), out _);
+        }
+
+        [Fact]
+        public void SignGivesAValidSignature()
+        {
+            PDFDocument document = MakeSignableDocument();
+            var sign = NewSigner(document, ValidPfx());
+            byte[] signedPdf = sign.Sign("Sig1");
+            Assert.True(signedPdf != null, sign.ErrorMessage);
+            File.WriteAllBytes(Path.Combine(Path.GetTempPath(), "SigningTests.pdf"), signedPdf);
+
+            var verify = new PDFVerify(new PDFDocument(signedPdf));
+            ISignatureVerificationDetails details = verify.VerifySignature("Sig1");
+            Assert.True(details != null, verify.ErrorMessage);
+            Assert.Equal(SignatureVerificationResults.SignatureValidDocumentNotChanged, details.Result);
+            ISignatureInfo info = verify.GetSignatureInfo("Sig1");
+            Assert.Equal("Alice Signer", info.SignerName);
+            Assert.Equal("Approval", info.Reason);
+            Assert.Equal("Berlin", info.Location);
+        }
+
+        [Fact]
+        public void EachImageOptionDrawsTheImageAndTheSignatureVerifies()
+        {
+            var image = new System.Drawing.Bitmap(120, 60);
+            using (var graphics = System.Drawing.Graphics.FromImage(image))
+            {
+                graphics.Clear(System.Drawing.Color.Red);
+            }
+
+            byte[] pfx = ValidPfx();
+            foreach (bool pDocAppearance in new[] { false, true })
+            {
+                foreach (var option in new[] { SignatureImageOptions.ImageBesideDetails, SignatureImageOptions.ImageBehindDetails, SignatureImageOptions.ImageOnly })
+                {
+                    var sign = NewSigner(MakeSignableDocument(), pfx);
+                    sign.Appearance.EnablepDocAppearance = pDocAppearance;
+                    sign.Signature.SignDateTimeFormatted = "2026-12-14 10:00";
+                    sign.Appearance.SignatureImage = image;
+                    sign.Appearance.SignatureImageOption = option;
+                    byte[] signedPdf = sign.Sign("Sig1");
+                    Assert.True(signedPdf != null, option + ": " + sign.ErrorMessage);
+
+                    Assert.Contains("/Subtype/Image", System.Text.Encoding.ASCII.GetString(signedPdf));
+                    Assert.Equal(SignatureVerificationResults.SignatureValidDocumentNotChanged, new PDFVerify(new PDFDocument(signedPdf)).VerifySignature("Sig1").Result);
+                }
+            }
+        }
+
+        [Fact]
+        public void SigningMakesTheListedFieldsReadOnly()
+        {
+            PDFDocument document = MakeSignableDocument();
+            var text = new PDFTextBoxField(document);
+            text.Metadata.FieldName = "Name";
+            text.Metadata.PageNumber = 1;
+            text.Metadata.StartingX = 50;
+            text.Metadata.StartingY = 500;
+            text.Metadata.Width = 100;
+            text.Metadata.Height = 20;
+            Assert.True(text.Add(), text.ErrorMessage);
+            var field = new PDFSignField(document);
+            field.Metadata.FieldName = "Approval";
+            field.Metadata.PageNumber = 1;
+            field.Metadata.StartingX = 300;
+            field.Metadata.StartingY = 500;
+            field.Metadata.Width = 200;
+            field.Metadata.Height = 60;
+            field.ReadOnlyFormFields.FieldListType = FieldListTypes.Include;
+            Assert.True(field.ReadOnlyFormFields.AddField("Name"), field.ReadOnlyFormFields.ErrorMessage);
+            Assert.True(field.Add(), field.ErrorMessage);
+
+            var loaded = new PDFSignField(document);
+            Assert.True(loaded.Load("Approval"), loaded.ErrorMessage);
+            Assert.Equal(FieldListTypes.Include, loaded.ReadOnlyFormFields.FieldListType);
+            Assert.Equal(new[] { "Name" }, loaded.ReadOnlyFormFields.FieldList);
+
+            var sign = NewSigner(document, ValidPfx());
+            byte[] signedPdf = sign.Sign("Approval");
+            Assert.True(signedPdf != null, sign.ErrorMessage);
+            var fields = new PDFDocument(signedPdf).GetReader().AcroFields;
+            Assert.Equal(1, fields.GetFieldItem("Name").GetMerged(0).GetAsNumber(iTextSharp.text.pdf.PdfName.Ff).IntValue & 1);
+            Assert.Null(fields.GetFieldItem("Sig2").GetMerged(0).GetAsNumber(iTextSharp.text.pdf.PdfName.Ff));
+        }
+
+        [Fact]
+        public void SigningIsRefusedWithTheClassesOwnMessage()
+        {
+            AsymmetricCipherKeyPair keys;
+            byte[] expired = TestPdfs.MakePfx("Old", DateTime.UtcNow.AddYears(-2), DateTime.UtcNow.AddYears(-1), out keys);
+            byte[] notYetValid = TestPdfs.MakePfx("New", DateTime.UtcNow.AddYears(1), DateTime.UtcNow.AddYears(2), out keys);
+            PDFDocument document = MakeSignableDocument();
+            var locked = new PDFSignField(document);
+            locked.Metadata.FieldName = "Locked";
+            locked.Metadata.PageNumber = 1;
+            locked.Metadata.Width = locked.Metadata.Height = 50;
+            locked.Metadata.ReadOnly = true;
+            Assert.True(locked.Add(), locked.ErrorMessage);
+            byte[] signedPdf = NewSigner(document, ValidPfx()).Sign("Sig1");
+
+            var cases = new (byte[] Pfx, string Password, string Field)[]
+            {
+                (ValidPfx(), TestPdfs.Password, "Sig1"),
+                (ValidPfx(), TestPdfs.Password, "Missing"),
+                (ValidPfx(), TestPdfs.Password, "Locked"),
+                (ValidPfx(), "wrong", "Sig2"),
+                (expired, TestPdfs.Password, "Sig2"),
+                (notYetValid, TestPdfs.Password, "Sig2"),
+            };
+            foreach (var (pfx, password, fieldName) in cases)
+            {
+                var sign = NewSigner(new PDFDocument(signedPdf), pfx);
+                sign.Store.Password = password;
+                Assert.Null(sign.Sign(fieldName));
+                Assert.Contains(sign.ErrorMessage, FormFieldTests.OwnMessages(sign).Concat(FormFieldTests.OwnMessages(new PDFSignField(document))));
+            }
+        }
+
+        [Fact]
+        public void PreSignThenPostSignWithAnOutsideSignatureVerifies()
+        {
+            AsymmetricCipherKeyPair keys;
+            TestPdfs.MakePfx("Remote Signer", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(1), out keys);
+            var certificate = TestPdfs.NewCertificate(keys, "CN=Remote Signer", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(1));
+            PDFDocument document = MakeSignableDocument();
+            var sign = new PDFSign(document);
+            sign.Certificate.CertificateData = certificate.GetEncoded();
+            sign.Signature.SignerName = "Remote Signer";
+            byte[] prepared = sign.PreSign("Sig1");
+            Assert.True(prepared != null, sign.ErrorMessage);
+
+            byte[] outside = OutsideSignature(keys.Private, sign.ContentHash);
+            byte[] signedPdf = sign.PostSign(sign.ContentHash, outside, "Sig1");
+            Assert.True(signedPdf != null, sign.ErrorMessage);
+            Assert.Equal(SignatureVerificationResults.SignatureValidDocumentNotChanged, new PDFVerify(new PDFDocument(signedPdf)).VerifySignature("Sig1").Result);
+
+            var other = new PDFSign(new PDFDocument(prepared));
+            other.Certificate.CertificateData = certificate.GetEncoded();
+            byte[] wrong = other.PostSign(sign.ContentHash, OutsideSignature(TestPdfs.NewKeys().Private, sign.ContentHash), "Sig1");
+            Assert.Equal(SignatureVerificationResults.SignatureInvalid, new PDFVerify(new PDFDocument(wrong)).VerifySignature("Sig1").Result);
+        }
+
+        /// <summary>
+        /// An RSA signature over a SHA-256 hash, as an outside signer gives it.
+        /// </summary>
+        private static byte[] OutsideSignature(AsymmetricKeyParameter privateKey, byte[] hash)
+        {
+            var digestInfo = new Org.BouncyCastle.Asn1.X509.DigestInfo(new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(Org.BouncyCastle.Asn1.Nist.NistObjectIdentifiers.IdSha256, Org.BouncyCastle.Asn1.DerNull.Instance), hash);
+            ISigner signer = Org.BouncyCastle.Security.SignerUtilities.GetSigner("NONEwithRSA");
+            signer.Init(true, privateKey);
+            byte[] encoded = digestInfo.GetDerEncoded();
+            signer.BlockUpdate(encoded, 0, encoded.Length);
+            return signer.GenerateSignature();
+        }
+
+        [Fact]
+        public void CertifyCertifiesAnUnsignedDocumentOnly()
+        {
+            var sign = NewSigner(MakeSignableDocument(), ValidPfx());
+            byte[] certified = sign.Certify();
+            Assert.True(certified != null, sign.ErrorMessage);
+            var reader = new PDFDocument(certified).GetReader();
+            Assert.Equal(iTextSharp.text.pdf.PdfSignatureAppearance.CERTIFIED_FORM_FILLING, reader.GetCertificationLevel());
+            string certification = reader.AcroFields.GetSignatureNames()[0];
+            Assert.True(reader.AcroFields.VerifySignature(certification).Verify());
+
+            sign = NewSigner(new PDFDocument(NewSigner(MakeSignableDocument(), ValidPfx()).Sign("Sig1")), ValidPfx());
+            Assert.Null(sign.Certify());
+            Assert.Contains(sign.ErrorMessage, FormFieldTests.OwnMessages(sign));
+        }
+
+        [Fact]
+        public void CustomDictionaryIsWrittenIntoTheSignature()
+        {
+            var dictionary = new PDFSignDictionary { Name = "Order" };
+            Assert.True(dictionary.AddItem("Number", "42") && dictionary.AddItem("Customer", "ACME") && dictionary.AddItem("Drop", "x"));
+            Assert.True(dictionary.RemoveItem("Drop"));
+            Assert.Equal("42", dictionary.GetItem("Number"));
+            var sign = NewSigner(MakeSignableDocument(), ValidPfx());
+            Assert.True(sign.AddCustomDictionary(dictionary), sign.ErrorMessage);
+            Assert.False(sign.AddCustomDictionary(dictionary));
+            var unused = new PDFSignDictionary { Name = "Unused" };
+            unused.AddItem("A", "B");
+            Assert.True(sign.AddCustomDictionary(unused) && sign.RemoveCustomDictionary("Unused"));
+            byte[] signedPdf = sign.Sign("Sig1");
+            Assert.True(signedPdf != null, sign.ErrorMessage);
+
+            var verify = new PDFVerify(new PDFDocument(signedPdf));
+            PDFSignDictionary read = verify.GetCustomDictionary("Sig1", "Order");
+            Assert.True(read != null, verify.ErrorMessage);
+            Assert.Equal("42", read.GetItem("Number"));
+            Assert.Equal("ACME", read.GetItem("Customer"));
+            Assert.Null(verify.GetCustomDictionary("Sig1", "Unused"));
+        }
+
+        [Fact]
+        public void SignatureFieldLoadsWhereItWasPlacedAndDeletes()
+        {
+            PDFDocument document = MakeSignableDocument();
+            var hidden = new PDFSignField(document);
+            hidden.Metadata.FieldName = "Hidden";
+            hidden.Metadata.PageNumber = 1;
+            hidden.Metadata.Width = hidden.Metadata.Height = 40;
+            hidden.Metadata.Visibility = VisibilityOptions.Hidden;
+            Assert.True(hidden.Add(), hidden.ErrorMessage);
+            Assert.False(hidden.Add());
+
+            var field = new PDFSignField(document);
+            Assert.True(field.Load("Sig2"), field.ErrorMessage);
+            Assert.Equal(new[] { 1f, 50f, 300f, 240f, 80f }, new[] { field.Metadata.PageNumber, field.Metadata.StartingX, field.Metadata.StartingY, field.Metadata.Width, field.Metadata.Height });
+            Assert.True(field.Delete(), field.ErrorMessage);
+            Assert.Equal(new[] { "Sig1", "Hidden" }, new PDFDocument(document.GetBytes()).GetFieldList(FieldTypes.UnsignedSignature));
+            Assert.False(new PDFSignField(document).Load("Sig2"));
+        }
+    }
+}
