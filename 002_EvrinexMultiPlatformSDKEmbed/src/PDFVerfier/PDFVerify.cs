@@ -701,8 +701,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                 byte[] data = null;
                 using (BinaryReader br = new BinaryReader(revisionStream))
                 {
-                    // The cast to int limits a revision to about 2 GB.
-                    data = br.ReadBytes((int)revisionStream.Length);
+                    // The revision ends where the signature's byte range ends.
+                    PdfArray byteRange = _acroFields.GetSignatureDictionary(fieldName).GetAsArray(PdfName.BYTERANGE);
+                    data = br.ReadBytes(byteRange.GetAsNumber(2).IntValue + byteRange.GetAsNumber(3).IntValue);
                 }
 
                 return data;
