@@ -2,6 +2,7 @@
 # Builds everything and runs the tests under Mono (the window tests under Xvfb when there is no display); ends with "N passed, N failed".
 set -e
 cd "$(dirname "$0")"
+dotnet build examples/SdkExample -nologo -v q
 dotnet build tests/Evrinex.MultiPlatformSDK.Embed.Tests -nologo -v q
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 export MONO_IOMAP=all
