@@ -100,6 +100,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
                     Assert.Equal(SignatureVerificationResults.SignatureValidDocumentNotChanged, new PDFVerify(new PDFDocument(signedPdf)).VerifySignature("Sig1").Result);
                 }
             }
+
+            var initial = NewSigner(MakeSignableDocument(), pfx);
+            initial.SignatureAction = SignatureActions.Initial;
+            initial.Appearance.SignatureImage = image;
+            initial.Appearance.SignatureImageOption = SignatureImageOptions.ImageBesideDetails;
+            Assert.True(initial.Sign("Sig1") != null, initial.ErrorMessage);
+            Assert.Equal(SignatureImageOptions.ImageOnly, initial.Appearance.SignatureImageOption);
         }
 
         [Fact]
