@@ -10,7 +10,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
 {
     public class FormFieldTests
     {
-        private static void Place(PDFFormField field, string name, float x, float y, float width, float height)
+        internal static void Place(PDFFormField field, string name, float x, float y, float width, float height)
         {
             field.Metadata.FieldName = name;
             field.Metadata.PageNumber = 1;

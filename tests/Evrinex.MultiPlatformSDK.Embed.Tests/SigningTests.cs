@@ -23,12 +23,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             foreach (var (name, y) in new[] { ("Sig1", 100f), ("Sig2", 300f) })
             {
                 var field = new PDFSignField(document);
-                field.Metadata.FieldName = name;
-                field.Metadata.PageNumber = 1;
-                field.Metadata.StartingX = 50;
-                field.Metadata.StartingY = y;
-                field.Metadata.Width = 240;
-                field.Metadata.Height = 80;
+                FormFieldTests.Place(field, name, 50, y, 240, 80);
                 Assert.True(field.Add(), field.ErrorMessage);
             }
 
@@ -114,20 +109,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
         {
             PDFDocument document = MakeSignableDocument();
             var text = new PDFTextBoxField(document);
-            text.Metadata.FieldName = "Name";
-            text.Metadata.PageNumber = 1;
-            text.Metadata.StartingX = 50;
-            text.Metadata.StartingY = 500;
-            text.Metadata.Width = 100;
-            text.Metadata.Height = 20;
+            FormFieldTests.Place(text, "Name", 50, 500, 100, 20);
             Assert.True(text.Add(), text.ErrorMessage);
             var field = new PDFSignField(document);
-            field.Metadata.FieldName = "Approval";
-            field.Metadata.PageNumber = 1;
-            field.Metadata.StartingX = 300;
-            field.Metadata.StartingY = 500;
-            field.Metadata.Width = 200;
-            field.Metadata.Height = 60;
+            FormFieldTests.Place(field, "Approval", 300, 500, 200, 60);
             field.ReadOnlyFormFields.FieldListType = FieldListTypes.Include;
             Assert.True(field.ReadOnlyFormFields.AddField("Name"), field.ReadOnlyFormFields.ErrorMessage);
             Assert.True(field.Add(), field.ErrorMessage);
@@ -153,9 +138,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             byte[] notYetValid = TestPdfs.MakePfx("New", DateTime.UtcNow.AddYears(1), DateTime.UtcNow.AddYears(2), out keys);
             PDFDocument document = MakeSignableDocument();
             var locked = new PDFSignField(document);
-            locked.Metadata.FieldName = "Locked";
-            locked.Metadata.PageNumber = 1;
-            locked.Metadata.Width = locked.Metadata.Height = 50;
+            FormFieldTests.Place(locked, "Locked", 0, 0, 50, 50);
             locked.Metadata.ReadOnly = true;
             Assert.True(locked.Add(), locked.ErrorMessage);
             byte[] signedPdf = NewSigner(document, ValidPfx()).Sign("Sig1");
@@ -260,9 +243,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
         {
             PDFDocument document = MakeSignableDocument();
             var hidden = new PDFSignField(document);
-            hidden.Metadata.FieldName = "Hidden";
-            hidden.Metadata.PageNumber = 1;
-            hidden.Metadata.Width = hidden.Metadata.Height = 40;
+            FormFieldTests.Place(hidden, "Hidden", 0, 0, 40, 40);
             hidden.Metadata.Visibility = VisibilityOptions.Hidden;
             Assert.True(hidden.Add(), hidden.ErrorMessage);
             Assert.False(hidden.Add());
