@@ -152,6 +152,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             Assert.True(combo.Add(), combo.ErrorMessage);
             list.Metadata.FieldName = "Colors";
             combo.Metadata.FieldName = "Size";
+            // A single-selection list refuses two items and leaves the document as it was.
+            Assert.False(list.SelectItems(new Dictionary<string, string> { { "Red", "Red" }, { "Blue", "Blue" } }));
+            Assert.Contains(list.ErrorMessage, OwnMessages(list));
             Assert.Equal(new[] { "Red", "Blue" }, list.GetItems().Keys);
             Assert.Equal(new[] { "Red", "Blue" }, combo.GetItems().Keys);
 

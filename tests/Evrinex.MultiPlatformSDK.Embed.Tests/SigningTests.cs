@@ -85,6 +85,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
                 {
                     var sign = NewSigner(MakeSignableDocument(), pfx);
                     sign.Appearance.EnablepDocAppearance = pDocAppearance;
+                    if (pDocAppearance)
+                    {
+                        // Without a signer name, the pDoc appearance shows the certificate's name.
+                        sign.Signature.SignerName = "";
+                    }
+
                     sign.Signature.SignDateTimeFormatted = "2026-12-14 10:00";
                     sign.Appearance.SignatureImage = image;
                     sign.Appearance.SignatureImageOption = option;
@@ -92,6 +98,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
                     Assert.True(signedPdf != null, option + ": " + sign.ErrorMessage);
 
                     Assert.Contains("/Subtype/Image", System.Text.Encoding.ASCII.GetString(signedPdf));
+                    var reader = new PDFDocument(signedPdf).GetReader();
+                    bool nameShown = Enumerable.Range(0, reader.XrefSize).Select(reader.GetPdfObject).OfType<iTextSharp.text.pdf.PrStream>()
+                        .Any(stream => System.Text.Encoding.ASCII.GetString(iTextSharp.text.pdf.PdfReader.GetStreamBytes(stream)).Contains("Alice"));
+                    Assert.Equal(option != SignatureImageOptions.ImageOnly, nameShown);
                     Assert.Equal(SignatureVerificationResults.SignatureValidDocumentNotChanged, new PDFVerify(new PDFDocument(signedPdf)).VerifySignature("Sig1").Result);
                 }
             }
@@ -171,13 +181,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             var sign = new PDFSign(document);
             sign.Certificate.CertificateData = certificate.GetEncoded();
             sign.Signature.SignerName = "Remote Signer";
+            sign.Signature.Location = "Łódź";
             byte[] prepared = sign.PreSign("Sig1");
             Assert.True(prepared != null, sign.ErrorMessage);
 
             byte[] outside = OutsideSignature(keys.Private, sign.ContentHash);
             byte[] signedPdf = sign.PostSign(sign.ContentHash, outside, "Sig1");
             Assert.True(signedPdf != null, sign.ErrorMessage);
-            Assert.Equal(SignatureVerificationResults.SignatureValidDocumentNotChanged, new PDFVerify(new PDFDocument(signedPdf)).VerifySignature("Sig1").Result);
+            var verify = new PDFVerify(new PDFDocument(signedPdf));
+            Assert.Equal(SignatureVerificationResults.SignatureValidDocumentNotChanged, verify.VerifySignature("Sig1").Result);
+            Assert.Equal("Łódź", verify.GetSignatureInfo("Sig1").Location);
 
             var other = new PDFSign(new PDFDocument(prepared));
             other.Certificate.CertificateData = certificate.GetEncoded();
@@ -218,7 +231,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
         public void CustomDictionaryIsWrittenIntoTheSignature()
         {
             var dictionary = new PDFSignDictionary { Name = "Order" };
-            Assert.True(dictionary.AddItem("Number", "42") && dictionary.AddItem("Customer", "ACME") && dictionary.AddItem("Drop", "x"));
+            Assert.True(dictionary.AddItem("Number", "42") && dictionary.AddItem("Customer", "Ωmega") && dictionary.AddItem("Drop", "x"));
             Assert.True(dictionary.RemoveItem("Drop"));
             Assert.Equal("42", dictionary.GetItem("Number"));
             var sign = NewSigner(MakeSignableDocument(), ValidPfx());
@@ -234,7 +247,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             PDFSignDictionary read = verify.GetCustomDictionary("Sig1", "Order");
             Assert.True(read != null, verify.ErrorMessage);
             Assert.Equal("42", read.GetItem("Number"));
-            Assert.Equal("ACME", read.GetItem("Customer"));
+            Assert.Equal("Ωmega", read.GetItem("Customer"));
             Assert.Null(verify.GetCustomDictionary("Sig1", "Unused"));
         }
 

@@ -932,11 +932,6 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     }
                     else
                     {
-                        // The stream has not been written to at this point, so ms.ToArray()
-                        // returns an empty array and the document bytes are replaced with zero
-                        // bytes before the error is returned.
-                        outputBytes = ms.ToArray();
-                        this._pdfDocument.UpdateBytes(outputBytes);
                         this._errorMessage = ERROR_MSG_LIST_FIELD_MULTI_ITEMS_NOT_ALLOWED;
                         return false;
                     }

@@ -560,7 +560,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             tempObj.MKRotation = pdfReader.GetPageRotation(Metadata.PageNumber);
                             // This appearance uses the field's resulting V, so it matches the text
                             // shown by the widgets that already exist.
-                            iTextSharp.text.pdf.PdfAppearance ap = SetFieldAppearance(pdfStamper, rect, properties, val.ToString());
+                            iTextSharp.text.pdf.PdfAppearance ap = SetFieldAppearance(pdfStamper, rect, properties, val.ToUnicodeString());
                             tempObj.SetAppearance(iTextSharp.text.pdf.PdfName.N, ap);
                         }
                         else
@@ -729,7 +729,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                     //-- set annotaion properties
                                     SetChildAppearance(ref txtFld, kidsValue);
-                                    txtFld.Text = val.ToString();
+                                    txtFld.Text = val.ToUnicodeString();
                                     txtFld.Options = properties;
                                     iTextSharp.text.pdf.PdfFormField fieldAppearance = txtFld.GetTextField();
                                     iTextSharp.text.pdf.PdfDictionary fieldAp = fieldAppearance.GetAsDict(iTextSharp.text.pdf.PdfName.AP);

@@ -190,7 +190,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSignatureDictionaries
                 // GetAsString gives null when the entry is not a PDF string, and the
                 // NullReferenceException that follows is caught below and turned into a null
                 // return with its message.
-                value = _customDictionary.GetAsString(pName).ToString();
+                value = _customDictionary.GetAsString(pName).ToUnicodeString();
                 return value;
             }
             catch (Exception ex)

@@ -552,7 +552,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                                             (int)_appearanceInfo.SignatureImageOption,
                                                             iFieldWidth,
                                                             iFieldHeight,                                                            
-                                                            _signatureInfo.SignerName,
+                                                            strName,
                                                             _signatureInfo.SignDateTimeFormatted,
                                                             out strFinal,
                                                             out fFinalFontSize,
@@ -1472,8 +1472,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 _signatureInfo.SignerName = strName;
                 dictionary.Put(PdfName.M, new PdfDate(sigDateTime));
                 _signatureInfo.SetSignDateTime(sigDateTime);
-                dictionary.Put(PdfName.REASON, new PdfString(_signatureInfo.Reason));
-                dictionary.Put(PdfName.LOCATION, new PdfString(_signatureInfo.Location));
+                dictionary.Put(PdfName.REASON, new PdfString(_signatureInfo.Reason, "UnicodeBig"));
+                dictionary.Put(PdfName.LOCATION, new PdfString(_signatureInfo.Location, "UnicodeBig"));
                 dictionary.Put(PdfName.CONTACTINFO, new PdfString(_signatureInfo.ContactInfo, "UnicodeBig"));
                 AddPropBuildDictionary(ref dictionary);
                 AddCustomDictionaries(ref dictionary);
