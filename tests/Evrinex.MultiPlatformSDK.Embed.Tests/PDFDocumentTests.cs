@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Evrinex.MultiPlatformSDK.Embed.FormFields;
 using Evrinex.MultiPlatformSDK.Embed.PDFDocuments;
+using iTextSharp.text.pdf;
 using Xunit;
 
 namespace Evrinex.MultiPlatformSDK.Embed.Tests
@@ -51,6 +53,31 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             Assert.Equal(new[] { "SignedSig", "UnsignedSig" }, document.GetFieldList(FieldTypes.UnsignedSignature));
             Assert.False(document.DocumentChangesAllowed);
             Assert.False(document.FormFieldFillingAllowed);
+        }
+
+        [Fact]
+        public void UserPasswordPermissionsDecideWhatIsWritten()
+        {
+            var fillOnly = new PDFDocument(TestPdfs.MakeFormPdf(TestPdfs.Password, PdfWriter.ALLOW_PRINTING | PdfWriter.ALLOW_FILL_IN), TestPdfs.Password);
+            Assert.False(fillOnly.DocumentChangesAllowed);
+            var text = new PDFTextBoxField(fillOnly);
+            text.Metadata.FieldName = "Text";
+            Assert.True(text.Fill("Filled"), text.ErrorMessage);
+            text = new PDFTextBoxField(new PDFDocument(fillOnly.GetBytes(), TestPdfs.Password));
+            text.Metadata.FieldName = "Text";
+            Assert.Equal("Filled", text.GetValue());
+
+            var printOnly = new PDFDocument(TestPdfs.MakeFormPdf(TestPdfs.Password), TestPdfs.Password);
+            var refused = new PDFTextBoxField(printOnly);
+            FormFieldTests.Place(refused, "Added", 300, 600, 100, 20);
+            Assert.False(refused.Add());
+            Assert.Contains(refused.ErrorMessage, FormFieldTests.OwnMessages(refused));
+
+            var owner = new PDFDocument(TestPdfs.MakeFormPdf(TestPdfs.Password), "owner");
+            Assert.True(owner.DocumentChangesAllowed && owner.FormFieldFillingAllowed && owner.SigningAllowed);
+            var added = new PDFTextBoxField(owner);
+            FormFieldTests.Place(added, "Added", 300, 600, 100, 20);
+            Assert.True(added.Add(), added.ErrorMessage);
         }
     }
 }

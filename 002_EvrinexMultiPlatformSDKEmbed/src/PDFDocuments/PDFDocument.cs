@@ -5,8 +5,9 @@ using iTextSharp.text.pdf;
 namespace Evrinex.MultiPlatformSDK.Embed.PDFDocuments
 {
     /// <summary>
-    /// A PDF held in memory. Each form field, signer and verifier works on a fresh reader over the
-    /// current bytes and hands its result back through UpdateBytes.
+    /// A PDF held in memory. Each form field and signer works on a fresh reader over the current
+    /// bytes and hands its result back through UpdateBytes; a verifier keeps the reader it takes
+    /// first.
     /// </summary>
     public class PDFDocument
     {
@@ -28,6 +29,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFDocuments
             _password = password == null ? null : Encoding.GetEncoding(28591).GetBytes(password);
             _pdfBytes = pdfBytes;
             GetReader().Close();
+            // The SDK checks the document's permissions itself before it writes (IsAllowed), so
+            // the engine lets a stamper take a reader opened with the user password.
+            PdfReader.AllowOpenWithFullPermissions = true;
         }
 
         /// <summary>
@@ -110,7 +114,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFDocuments
         private bool IsAllowed(int permissions)
         {
             PdfReader pdfReader = GetReader();
-            return pdfReader.IsOpenedWithFullPermissions || (pdfReader.Permissions & permissions) != 0;
+            // Only while AllowOpenWithFullPermissions is off does IsOpenedWithFullPermissions tell
+            // a document that is not encrypted, or is opened with its owner password.
+            PdfReader.AllowOpenWithFullPermissions = false;
+            bool fullPermissions = pdfReader.IsOpenedWithFullPermissions;
+            PdfReader.AllowOpenWithFullPermissions = true;
+            return fullPermissions || (pdfReader.Permissions & permissions) != 0;
         }
     }
 }
