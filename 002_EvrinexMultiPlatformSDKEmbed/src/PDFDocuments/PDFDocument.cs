@@ -29,9 +29,6 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFDocuments
             _password = password == null ? null : Encoding.GetEncoding(28591).GetBytes(password);
             _pdfBytes = pdfBytes;
             GetReader().Close();
-            // The SDK checks the document's permissions itself before it writes (IsAllowed), so
-            // the engine lets a stamper take a reader opened with the user password.
-            PdfReader.AllowOpenWithFullPermissions = true;
         }
 
         /// <summary>
@@ -115,7 +112,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFDocuments
         {
             PdfReader pdfReader = GetReader();
             // Only while AllowOpenWithFullPermissions is off does IsOpenedWithFullPermissions tell
-            // a document that is not encrypted, or is opened with its owner password.
+            // a document that is not encrypted, or is opened with its owner password. It is left on:
+            // every write checks its permission here first, and the engine then lets the stamper
+            // take a reader opened with the user password.
             PdfReader.AllowOpenWithFullPermissions = false;
             bool fullPermissions = pdfReader.IsOpenedWithFullPermissions;
             PdfReader.AllowOpenWithFullPermissions = true;
