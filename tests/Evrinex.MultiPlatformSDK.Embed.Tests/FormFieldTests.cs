@@ -30,7 +30,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
         }
 
         /// <summary>
-        /// Two text boxes, a check box, a radio group of three, a list box and a combo box.
+        /// Two text boxes, a check box, a radio group of three with the first checked, a list box
+        /// and a combo box.
         /// </summary>
         private static PDFDocument MakeFormDocument()
         {
@@ -49,7 +50,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             Assert.True(check.Add(), check.ErrorMessage);
             foreach (var (value, x) in new[] { ("One", 50f), ("Two", 100f), ("Three", 150f) })
             {
-                var radio = new PDFRadioButtonField(document) { ExportValue = value };
+                var radio = new PDFRadioButtonField(document) { ExportValue = value, CheckedByDefault = value == "One" };
                 Place(radio, "Choice", x, 200, 20, 20);
                 Assert.True(radio.Add(), radio.ErrorMessage);
             }
@@ -84,6 +85,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             Assert.Equal(new[] { "Choice" }, document.GetFieldList(FieldTypes.RadioButton));
             Assert.Equal(new[] { "Colors" }, document.GetFieldList(FieldTypes.ListBox));
             Assert.Equal(new[] { "Size" }, document.GetFieldList(FieldTypes.ComboBox));
+            // Adding unchecked buttons leaves the first one the group's only selection.
+            var radio = new PDFRadioButtonField(document);
+            radio.Metadata.FieldName = "Choice";
+            Assert.Equal("One", radio.GetValue());
+            var buttons = document.GetReader().AcroFields.GetFieldItem("Choice");
+            Assert.Equal(new[] { "/One", "/Off", "/Off" }, Enumerable.Range(0, buttons.Size).Select(index => buttons.GetWidget(index).GetAsName(iTextSharp.text.pdf.PdfName.As).ToString()));
         }
 
         [Fact]
@@ -131,6 +138,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             combo.Metadata.FieldName = "Size";
             Assert.Equal(new[] { "Small", "Medium", "Large" }, combo.GetItems().Keys);
             Assert.Equal("M", combo.GetSelectedItem());
+            // A second call on the same instance gives the document's items again.
+            Assert.Equal(new[] { "Red", "Green", "Blue" }, list.GetItems().Keys);
+            Assert.Equal(new[] { "Small", "Medium", "Large" }, combo.GetItems().Keys);
         }
 
         [Fact]

@@ -846,9 +846,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             return false;
         }
         /// <summary>
-        /// Returns display text mapped to export value. The results are added to the instance's
-        /// _items, so entries already present, or a second call, make Add throw on repeated keys
-        /// and return null. Returns null when the field has no options.
+        /// Returns display text mapped to export value. The instance's _items is refilled with
+        /// the document's items on each call. Returns null when the field has no options.
         /// </summary>
         public Dictionary<string, string> GetItems()
         {
@@ -896,6 +895,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 if (listDispayValues != null)
                 {
+                    _items.Clear();
                     for (int i = 0; i < listDispayValues.Count(); i++)
                     {
                         // The export array is indexed in parallel with the display array.

@@ -773,9 +773,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 if (exportArrayOptions != null)
                 {
-                    // Items from the document are added to the same dictionary used for adding
-                    // items. Calling GetItems twice without clearing throws on the duplicate keys,
-                    // and the exception ends up as the error message.
+                    // The dictionary used for adding items is refilled with the document's items.
+                    this._items.Clear();
                     for (int i = 0; i < exportArrayOptions.Count(); i++)
                     {
                         this._items.Add(textArrayOptions[i], exportArrayOptions[i]);

@@ -1394,9 +1394,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                         state = state.Substring(state.IndexOf("/") + 1);
 
-                                        // The last kid keeps its selection only when the parent
-                                        // had both /V and /DV. Otherwise it is cleared.
-                                        if (check != null && checkv != null)
+                                        // The last kid keeps its selection when it is on and the
+                                        // parent had both /V and /DV. Otherwise it is cleared.
+                                        if (check != null && checkv != null && checkbtnvalue != null && checkbtnvalue.ToString() != "/Off")
                                         {
                                             mergedParent.Put(PdfName.DV, new PdfName(state));
                                             mergedParent.Put(PdfName.V, new PdfName(state));
