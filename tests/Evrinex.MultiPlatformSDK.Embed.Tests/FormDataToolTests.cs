@@ -38,7 +38,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
                 Assert.Equal(new[]
                 {
                     "1|Text|Text Box|Hello|",
-                    "2|Notes|Text Box (Multiline)||",
+                    "2|Notes|Text Box (Multiline)|Line one Line two|",
                     "3|Radio|Radio Button|Off|One",
                     "4|Check|Check Box|Off|Yes",
                     "5|List|List Box|A|A, B",

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Evrinex.MultiPlatformSDK.Embed.FormFields;
 using Evrinex.MultiPlatformSDK.Embed.PDFDocuments;
+using iTextSharp.text.pdf;
 using Xunit;
 
 namespace Evrinex.MultiPlatformSDK.Embed.Tests
@@ -89,8 +90,92 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             var radio = new PDFRadioButtonField(document);
             radio.Metadata.FieldName = "Choice";
             Assert.Equal("One", radio.GetValue());
-            var buttons = document.GetReader().AcroFields.GetFieldItem("Choice");
-            Assert.Equal(new[] { "/One", "/Off", "/Off" }, Enumerable.Range(0, buttons.Size).Select(index => buttons.GetWidget(index).GetAsName(iTextSharp.text.pdf.PdfName.As).ToString()));
+            Assert.Equal(new[] { "/One", "/Off", "/Off" }, States(document, "Choice"));
+
+            // So does an unchecked unison button. A button that repeats a value renumbers the
+            // group, and SetState then finds a button where Add placed it.
+            var unison = new PDFRadioButtonField(document) { ExportValue = "Four", Unison = true };
+            Place(unison, "Choice", 200, 200, 20, 20);
+            Assert.True(unison.Add(), unison.ErrorMessage);
+            Assert.Equal("One", radio.GetValue());
+            Assert.Equal(new[] { "/One", "/Off", "/Off", "/Off" }, States(document, "Choice"));
+            var repeated = new PDFRadioButtonField(document) { ExportValue = "One" };
+            Place(repeated, "Choice", 250, 200, 20, 20);
+            Assert.True(repeated.Add(), repeated.ErrorMessage);
+            var byPosition = new PDFRadioButtonField(document);
+            Place(byPosition, "Choice", 250, 200, 20, 20);
+            Assert.True(byPosition.SetState("4"), byPosition.ErrorMessage);
+            Assert.Equal(new[] { "/Off", "/Off", "/Off", "/Off", "/4" }, States(document, "Choice"));
+        }
+
+        private static IEnumerable<string> States(PDFDocument document, string name)
+        {
+            var buttons = document.GetReader().AcroFields.GetFieldItem(name);
+            return Enumerable.Range(0, buttons.Size).Select(index => buttons.GetWidget(index).GetAsName(iTextSharp.text.pdf.PdfName.As).ToString());
+        }
+
+        [Fact]
+        public void AddedWidgetsJoinTheFieldsThatHaveTheirName()
+        {
+            // Fields another tool made, one widget each, and a text box border without a style.
+            var document = new PDFDocument(TestPdfs.MakeFormPdf(TestPdfs.Password), "owner");
+            TestPdfs.EditWidget(document, "Text", widget => widget.GetAsDict(PdfName.Bs).Remove(PdfName.S));
+            var list = new PDFListBoxField(document);
+            var combo = new PDFComboBoxField(document);
+            foreach (var item in new[] { "A", "B" })
+            {
+                list.AddItem(item, "");
+                combo.AddItem(item, "");
+            }
+
+            var fields = new PDFFormField[] { new PDFTextBoxField(document), new PDFCheckBoxField(document) { ExportValue = "Yes" }, list, combo };
+            var names = new[] { "Text", "Check", "List", "Combo" };
+            TestPdfs.WithDecimalComma(() =>
+            {
+                for (int index = 0; index < fields.Length; index++)
+                {
+                    Place(fields[index], names[index], 300, 300 + 50 * index, 100, 20);
+                    Assert.True(fields[index].Add(), names[index] + ": " + fields[index].GetType().GetProperty("ErrorMessage").GetValue(fields[index]));
+                }
+            });
+
+            // Each field is found by its name from the form's field list, with both widgets, and
+            // each first widget keeps an appearance of its own size.
+            PdfReader reader = document.GetReader();
+            var listed = reader.Catalog.GetAsDict(PdfName.Acroform).GetAsArray(PdfName.Fields).ArrayList
+                .Select(field => ((PdfDictionary)PdfReader.GetPdfObject(field)).GetAsString(PdfName.T)?.ToUnicodeString()).ToArray();
+            foreach (string name in names)
+            {
+                Assert.Contains(name, listed);
+                AcroFields.Item item = reader.AcroFields.GetFieldItem(name);
+                Assert.Equal(2, item.Size);
+                if (name != "Check")
+                {
+                    iTextSharp.text.Rectangle rect = PdfReader.GetNormalizedRectangle(item.GetWidget(0).GetAsArray(PdfName.Rect));
+                    var box = ((PdfDictionary)PdfReader.GetPdfObject(item.GetWidget(0).GetAsDict(PdfName.Ap).Get(PdfName.N))).GetAsArray(PdfName.Bbox);
+                    Assert.Equal(new[] { rect.Width, rect.Height }, new[] { box.GetAsNumber(2).FloatValue, box.GetAsNumber(3).FloatValue });
+                }
+            }
+
+            // A text box made by the SDK holds its value on a parent; this one has no default
+            // value and no flags. A comb widget added to it keeps the read-only flag.
+            document = MakeFormDocument();
+            var text = new PDFTextBoxField(document);
+            text.Metadata.FieldName = "Name";
+            Assert.True(text.Fill("Typed"), text.ErrorMessage);
+            TestPdfs.EditWidget(document, "Name", widget =>
+            {
+                widget.GetAsDict(PdfName.Parent).Remove(PdfName.Dv);
+                widget.GetAsDict(PdfName.Parent).Remove(PdfName.Ff);
+            });
+            text = new PDFTextBoxField(document);
+            Place(text, "Name", 50, 400, 200, 20);
+            Assert.True(text.Add(), text.ErrorMessage);
+            text = new PDFTextBoxField(document) { CombCharacters = 5 };
+            Place(text, "Name", 50, 450, 200, 20);
+            text.Metadata.ReadOnly = true;
+            Assert.True(text.Add(), text.ErrorMessage);
+            Assert.Equal(PdfFormField.FF_READ_ONLY, document.GetReader().AcroFields.GetFieldItem("Name").GetMerged(0).GetAsNumber(PdfName.Ff).IntValue & PdfFormField.FF_READ_ONLY);
         }
 
         [Fact]
@@ -153,8 +238,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             Place(combo, "Size", 300, 250, 150, 20);
             foreach (var item in new[] { "Red", "Green", "Blue" })
             {
-                list.AddItem(item, item);
-                combo.AddItem(item, item);
+                // Without an export value, the display text is the export value.
+                list.AddItem(item, item == "Blue" ? null : item);
+                combo.AddItem(item, item == "Blue" ? null : item);
             }
 
             Assert.True(list.RemoveItem("Green") && combo.RemoveItem("Green"));
@@ -165,8 +251,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             // A single-selection list refuses two items and leaves the document as it was.
             Assert.False(list.SelectItems(new Dictionary<string, string> { { "Red", "Red" }, { "Blue", "Blue" } }));
             Assert.Contains(list.ErrorMessage, OwnMessages(list));
-            Assert.Equal(new[] { "Red", "Blue" }, list.GetItems().Keys);
-            Assert.Equal(new[] { "Red", "Blue" }, combo.GetItems().Keys);
+            Assert.Equal(new[] { "Red", "Blue" }, list.GetItems().Values);
+            Assert.Equal(new[] { "Red", "Blue" }, combo.GetItems().Values);
 
             document = MakeFormDocument();
             var fields = new PDFFormField[]

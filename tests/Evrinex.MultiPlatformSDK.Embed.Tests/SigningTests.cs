@@ -119,24 +119,29 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
         {
             PDFDocument document = MakeSignableDocument();
             var text = new PDFTextBoxField(document);
-            FormFieldTests.Place(text, "Name", 50, 500, 100, 20);
+            FormFieldTests.Place(text, "NameΩ", 50, 500, 100, 20);
             Assert.True(text.Add(), text.ErrorMessage);
             var field = new PDFSignField(document);
             FormFieldTests.Place(field, "Approval", 300, 500, 200, 60);
+            field.Metadata.Tooltip = "Ωmega";
             field.ReadOnlyFormFields.FieldListType = FieldListTypes.Include;
-            Assert.True(field.ReadOnlyFormFields.AddField("Name"), field.ReadOnlyFormFields.ErrorMessage);
+            Assert.True(field.ReadOnlyFormFields.AddField("NameΩ"), field.ReadOnlyFormFields.ErrorMessage);
+            // Refused names leave the accepted ones in the list.
+            Assert.False(field.ReadOnlyFormFields.AddField("NameΩ"));
+            Assert.False(field.ReadOnlyFormFields.AddField("Missing"));
             Assert.True(field.Add(), field.ErrorMessage);
 
             var loaded = new PDFSignField(document);
             Assert.True(loaded.Load("Approval"), loaded.ErrorMessage);
             Assert.Equal(FieldListTypes.Include, loaded.ReadOnlyFormFields.FieldListType);
-            Assert.Equal(new[] { "Name" }, loaded.ReadOnlyFormFields.FieldList);
+            Assert.Equal(new[] { "NameΩ" }, loaded.ReadOnlyFormFields.FieldList);
+            Assert.Equal("Ωmega", loaded.Metadata.Tooltip);
 
             var sign = NewSigner(document, ValidPfx());
             byte[] signedPdf = sign.Sign("Approval");
             Assert.True(signedPdf != null, sign.ErrorMessage);
             var fields = new PDFDocument(signedPdf).GetReader().AcroFields;
-            Assert.Equal(1, fields.GetFieldItem("Name").GetMerged(0).GetAsNumber(iTextSharp.text.pdf.PdfName.Ff).IntValue & 1);
+            Assert.Equal(1, fields.GetFieldItem("NameΩ").GetMerged(0).GetAsNumber(iTextSharp.text.pdf.PdfName.Ff).IntValue & 1);
             Assert.Null(fields.GetFieldItem("Sig2").GetMerged(0).GetAsNumber(iTextSharp.text.pdf.PdfName.Ff));
         }
 
@@ -261,9 +266,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
             Assert.True(hidden.Add(), hidden.ErrorMessage);
             Assert.False(hidden.Add());
 
+            // Colours as another tool writes them: a gray border, a font colour with fractions.
+            TestPdfs.EditWidget(document, "Sig2", widget =>
+            {
+                widget.GetAsDict(iTextSharp.text.pdf.PdfName.Mk).Put(iTextSharp.text.pdf.PdfName.Bc, new iTextSharp.text.pdf.PdfArray(new[] { 0.5f }));
+                widget.Put(iTextSharp.text.pdf.PdfName.Da, new iTextSharp.text.pdf.PdfString("/Helv 0 Tf 0.5 0.5 0.5 rg"));
+            });
             var field = new PDFSignField(document);
-            Assert.True(field.Load("Sig2"), field.ErrorMessage);
+            TestPdfs.WithDecimalComma(() => Assert.True(field.Load("Sig2"), field.ErrorMessage));
             Assert.Equal(new[] { 1f, 50f, 300f, 240f, 80f }, new[] { field.Metadata.PageNumber, field.Metadata.StartingX, field.Metadata.StartingY, field.Metadata.Width, field.Metadata.Height });
+            Assert.Equal(new[] { 128, 128 }, new int[] { field.Style.BorderColor.G, field.Style.FontColor.G });
             Assert.True(field.Delete(), field.ErrorMessage);
             Assert.Equal(new[] { "Sig1", "Hidden" }, new PDFDocument(document.GetBytes()).GetFieldList(FieldTypes.UnsignedSignature));
             Assert.False(new PDFSignField(document).Load("Sig2"));

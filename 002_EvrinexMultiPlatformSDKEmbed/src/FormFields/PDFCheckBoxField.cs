@@ -434,7 +434,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     widget1.AppearanceState = _exportValue;
                                 }
 
-                                parentDict.Put(PdfName.TU, new PdfString(Metadata.Tooltip, PdfObject.TEXT_UNICODE));
+                                // Without a tooltip, the field keeps the one it has.
+                                if (!String.IsNullOrEmpty(Metadata.Tooltip))
+                                {
+                                    parentDict.Put(PdfName.TU, new PdfString(Metadata.Tooltip, PdfObject.TEXT_UNICODE));
+                                }
 
                                 // Field flag bits: 1 is ReadOnly and 2 is Required, so both
                                 // together give 3. This replaces any other flag bits already on
@@ -467,10 +471,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 // A field whose widget has no Parent is a merged field-and-widget,
                                 // so a new parent node is built here to hold both the existing
                                 // widget and the new one as kids.
-                                widget2 = new PdfAnnotation(pdfStamper.Writer, myrect);
+                                widget2 = PdfFormField.CreateEmpty(pdfStamper.Writer);
                        
                                 widget2.Put(PdfName.T, new PdfString(Metadata.FieldName, PdfObject.TEXT_UNICODE));
-                                widget2.Put(PdfName.TU, new PdfString(Metadata.Tooltip, PdfObject.TEXT_UNICODE));
+                                widget2.Put(PdfName.TU, String.IsNullOrEmpty(Metadata.Tooltip) ? wdic.Get(PdfName.TU) : new PdfString(Metadata.Tooltip, PdfObject.TEXT_UNICODE));
 
                                 if (_checkByDefault)
                                 {
@@ -547,13 +551,15 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 widget1.Put(PdfName.PARENT, widget2.IndirectReference);
                                 pdfStamper.AddAnnotation(widget1, Metadata.PageNumber);
                                 pdfStamper.AddAnnotation(widget2, Metadata.PageNumber);
-                                pageDict = pdfReader.GetPageN(Metadata.PageNumber);
-                                annotsArray = pageDict.GetAsArray(PdfName.ANNOTS);
-                                // AddAnnotation placed widget2 in the page's Annots array as its
-                                // last entry, so removing that entry keeps the parent field node,
-                                // which has no Rect, in the form tree only while the page lists
-                                // just the widgets.
-                                annotsArray.Remove(annotsArray.Size - 1);
+                                // widget2 is a field without a widget, so AddAnnotation listed it
+                                // in AcroForm /Fields and not on the page. The original widget is
+                                // now its kid, so its own entry leaves /Fields.
+                                annotsArray = ((PdfDictionary)PdfReader.GetPdfObject(pdfReader.Catalog.Get(PdfName.ACROFORM))).GetAsArray(PdfName.FIELDS);
+                                int originalIndex = annotsArray.ArrayList.ToList().FindIndex(entry => entry is PdfIndirectReference && ((PdfIndirectReference)entry).Number == item.GetWidgetRef(0).Number);
+                                if (originalIndex >= 0)
+                                {
+                                    annotsArray.Remove(originalIndex);
+                                }
                                 #endregion
                             }
                             #endregion

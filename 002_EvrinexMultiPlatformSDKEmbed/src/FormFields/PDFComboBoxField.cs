@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Drawing;
@@ -248,8 +249,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                // Builds the PDF Opt array. An item with an empty export value becomes a plain
-                // string; otherwise it becomes an [export, display] pair. itemValues keeps the
+                // Builds the PDF Opt array. An item with an empty or null export value becomes a
+                // plain string; otherwise it becomes an [export, display] pair. itemValues keeps the
                 // display texts in dictionary enumeration order, and default-selection indexes are
                 // computed against that order.
                 int counter = 0;
@@ -257,7 +258,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 PdfArray opt = new PdfArray();
                 foreach (KeyValuePair<string, string> item in _items)
                 {
-                    if (item.Value == string.Empty)
+                    if (string.IsNullOrEmpty(item.Value))
                     {                        
                         opt.Add(new PdfString(item.Key, "UnicodeBig"));
 
@@ -420,8 +421,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             // FirstOrDefault on a KeyValuePair returns a pair with a null Key when
                             // nothing matches. In that case the default is looked up as a display
-                            // text instead. If neither lookup matches, IndexOf yields -1 and that
-                            // value is written to I.
+                            // text instead. If neither lookup matches, IndexOf yields -1 and no I
+                            // is written.
                             string defaultSelectionDisplay = _items.Where(x => x.Value == _defaultSelection).FirstOrDefault().Key;
 
                             if (!string.IsNullOrEmpty(defaultSelectionDisplay))
@@ -435,10 +436,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             else
                             {
                                 index = Array.IndexOf(itemValues, _defaultSelection);
+                                if (index != -1)
+                                {
+                                    indices.Add(new PdfNumber(index));
 
-                                indices.Add(new PdfNumber(index));
-
-                                field.Put(PdfName.I, indices);
+                                    field.Put(PdfName.I, indices);
+                                }
                             }
 
                             field.Put(PdfName.OPT,new PdfArray(opt));
@@ -466,10 +469,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // Keeps the old widget's own rectangle, so its appearance is
                             // regenerated at its current position, not at the new widget's
                             // position.
-                            Rectangle box = new Rectangle(float.Parse(rect[0].ToString()),
-                                                            float.Parse(rect[1].ToString()),
-                                                            float.Parse(rect[2].ToString()),
-                                                            float.Parse(rect[3].ToString()));
+                            Rectangle box = new Rectangle(float.Parse(rect[0].ToString(), CultureInfo.InvariantCulture),
+                                                            float.Parse(rect[1].ToString(), CultureInfo.InvariantCulture),
+                                                            float.Parse(rect[2].ToString(), CultureInfo.InvariantCulture),
+                                                            float.Parse(rect[3].ToString(), CultureInfo.InvariantCulture));
 
 
 
@@ -522,10 +525,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 if (k != null)
                                 {
                                     PdfArray rect1 = k.GetAsArray(PdfName.RECT);
-                                    Rectangle box1 = new Rectangle(float.Parse(rect1[0].ToString()),
-                                                                    float.Parse(rect1[1].ToString()),
-                                                                    float.Parse(rect1[2].ToString()),
-                                                                    float.Parse(rect1[3].ToString()));
+                                    Rectangle box1 = new Rectangle(float.Parse(rect1[0].ToString(), CultureInfo.InvariantCulture),
+                                                                    float.Parse(rect1[1].ToString(), CultureInfo.InvariantCulture),
+                                                                    float.Parse(rect1[2].ToString(), CultureInfo.InvariantCulture),
+                                                                    float.Parse(rect1[3].ToString(), CultureInfo.InvariantCulture));
 
 
                                     TextField kidField = new TextField(pdfStamp.Writer, box1, Metadata.FieldName);
@@ -1109,12 +1112,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
             var values = arr.ToArray();
             float[] result = new float[4];
-            result[0] = Convert.ToSingle(values[0].ToString());
+            result[0] = Convert.ToSingle(values[0].ToString(), CultureInfo.InvariantCulture);
             BaseColor bColor = null;
             if (values.Length > 2)
             {
-                result[1] = Convert.ToSingle(values[1].ToString());
-                result[2] = Convert.ToSingle(values[2].ToString());
+                result[1] = Convert.ToSingle(values[1].ToString(), CultureInfo.InvariantCulture);
+                result[2] = Convert.ToSingle(values[2].ToString(), CultureInfo.InvariantCulture);
                 bColor = new BaseColor(result[0], result[1], result[2]);
                 
             }
@@ -1176,7 +1179,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             {
                 // The name's text includes the leading slash, which is dropped. For example, "/D"
                 // becomes "D".
-                string bordStyle = borderStyle.Get(PdfName.S).ToString().Substring(1);
+                // A border dictionary without a style is solid.
+                string bordStyle = (borderStyle.Get(PdfName.S) ?? PdfName.S).ToString().Substring(1);
                 switch (bordStyle)
                 {
                     case "B":
@@ -1231,18 +1235,18 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 {
                     float redColor = 0;
 
-                    bool red = float.TryParse(fieldAttributes[3], out redColor);
-                    bool green = float.TryParse(fieldAttributes[4], out redColor);
-                    bool blue = float.TryParse(fieldAttributes[5], out redColor);
+                    bool red = float.TryParse(fieldAttributes[3], NumberStyles.Float, CultureInfo.InvariantCulture, out redColor);
+                    bool green = float.TryParse(fieldAttributes[4], NumberStyles.Float, CultureInfo.InvariantCulture, out redColor);
+                    bool blue = float.TryParse(fieldAttributes[5], NumberStyles.Float, CultureInfo.InvariantCulture, out redColor);
 
                     if (red && green && blue)
                     {
                         // DA colors range from 0 to 1. For example, 0.5 × 255 = 127.5, which
                         // Convert.ToInt32 rounds to 128. Values outside 0 to 1 make Color.FromArgb
                         // throw.
-                        int r = Convert.ToInt32(float.Parse(fieldAttributes[3]) * 255);
-                        int g = Convert.ToInt32(float.Parse(fieldAttributes[4]) * 255);
-                        int b = Convert.ToInt32(float.Parse(fieldAttributes[5]) * 255);
+                        int r = Convert.ToInt32(float.Parse(fieldAttributes[3], CultureInfo.InvariantCulture) * 255);
+                        int g = Convert.ToInt32(float.Parse(fieldAttributes[4], CultureInfo.InvariantCulture) * 255);
+                        int b = Convert.ToInt32(float.Parse(fieldAttributes[5], CultureInfo.InvariantCulture) * 255);
                         Color fontColor = Color.FromArgb(r, g, b);
                         Style.FontColor = fontColor;
                     }

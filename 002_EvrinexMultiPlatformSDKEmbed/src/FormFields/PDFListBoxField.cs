@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
@@ -246,11 +247,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 {
                     liststrItemName[i] = kvp.Key;
 
-                    // An item stored with an empty export value is written as a plain string in
-                    // /Opt, so its display text doubles as its export value. Otherwise it is
-                    // written as a [export, display] pair, and the export value must come first in
-                    // that pair.
-                    if (kvp.Value == string.Empty)
+                    // An item stored with an empty or null export value is written as a plain
+                    // string in /Opt, so its display text doubles as its export value. Otherwise it
+                    // is written as a [export, display] pair, and the export value must come first
+                    // in that pair.
+                    if (string.IsNullOrEmpty(kvp.Value))
                     {
                         arr.Add(new PdfString(kvp.Key, PdfObject.TEXT_UNICODE));
                     }
@@ -406,8 +407,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // The default selection may be given either as an export value or as a
                             // display text. A match on an export value is resolved to its display
                             // text first, and then the index is looked up among the display names.
-                            // If neither matches, IndexOf returns -1, and that value is still
-                            // written into /I.
+                            // If neither matches, IndexOf returns -1, and no /I is written.
                             string key = _items.FirstOrDefault(x => x.Value == _defaultSelection).Key;
 
                             if (!string.IsNullOrEmpty(key))
@@ -419,8 +419,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             else
                             {
                                 iIndex = Array.IndexOf(liststrItemName, _defaultSelection);
-                                arrI.Add(new PdfNumber(iIndex));
-                                PdfListField.Put(new PdfName("I"), arrI);
+                                if (iIndex != -1)
+                                {
+                                    arrI.Add(new PdfNumber(iIndex));
+                                    PdfListField.Put(new PdfName("I"), arrI);
+                                }
                             }
 
                             PdfListField.Put(PdfName.OPT, new PdfArray(arr));
@@ -452,9 +455,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             stamper.AddAnnotation(PdfListField, Metadata.PageNumber);
 
                             PdfArray rectArray = listChildDic.GetAsArray(PdfName.RECT);
-                            // /Rect is parsed through its text form. This depends on the current
-                            // culture using "." as the decimal separator.
-                            Rectangle rectCheck = new Rectangle(float.Parse(rectArray[0].ToString()), float.Parse(rectArray[1].ToString()), float.Parse(rectArray[2].ToString()), float.Parse(rectArray[3].ToString()));
+                            // /Rect is parsed through its text form, which always uses "." as the
+                            // decimal separator.
+                            Rectangle rectCheck = new Rectangle(float.Parse(rectArray[0].ToString(), CultureInfo.InvariantCulture), float.Parse(rectArray[1].ToString(), CultureInfo.InvariantCulture), float.Parse(rectArray[2].ToString(), CultureInfo.InvariantCulture), float.Parse(rectArray[3].ToString(), CultureInfo.InvariantCulture));
 
                             // The appearance of the existing widget is rebuilt from its own /Rect,
                             // /MK, /BS and /DA, so it still looks the same after its field-level
@@ -520,7 +523,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 if (eachElement != null)
                                 {
                                     PdfArray rectArray = eachElement.GetAsArray(PdfName.RECT);
-                                    Rectangle rectCheck = new Rectangle(float.Parse(rectArray[0].ToString()), float.Parse(rectArray[1].ToString()), float.Parse(rectArray[2].ToString()), float.Parse(rectArray[3].ToString()));
+                                    Rectangle rectCheck = new Rectangle(float.Parse(rectArray[0].ToString(), CultureInfo.InvariantCulture), float.Parse(rectArray[1].ToString(), CultureInfo.InvariantCulture), float.Parse(rectArray[2].ToString(), CultureInfo.InvariantCulture), float.Parse(rectArray[3].ToString(), CultureInfo.InvariantCulture));
 
                                     TextField originalField = new TextField(stamper.Writer, rectCheck, Metadata.FieldName);
 
@@ -1172,13 +1175,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             PdfObject[] entries = arr.ToArray();
             float[] colorComponents = new float[4];
 
-            colorComponents[0] = Convert.ToSingle((entries[0]).ToString());
+            colorComponents[0] = Convert.ToSingle((entries[0]).ToString(), CultureInfo.InvariantCulture);
 
             BaseColor colF = null;
             if (entries.Length > 2)
             {
-                colorComponents[1] = Convert.ToSingle((entries[1]).ToString());
-                colorComponents[2] = Convert.ToSingle((entries[2]).ToString());
+                colorComponents[1] = Convert.ToSingle((entries[1]).ToString(), CultureInfo.InvariantCulture);
+                colorComponents[2] = Convert.ToSingle((entries[2]).ToString(), CultureInfo.InvariantCulture);
 
                 colF = new BaseColor(colorComponents[0], colorComponents[1], colorComponents[2]);
             }
@@ -1238,7 +1241,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
             if (listChildDic.GetAsDict(PdfName.BS) != null)
             {
-                PdfObject pdfobjChildW = listChildDic.GetAsDict(PdfName.BS).Get(PdfName.S);
+                // A border dictionary without a style is solid.
+                PdfObject pdfobjChildW = listChildDic.GetAsDict(PdfName.BS).Get(PdfName.S) ?? PdfName.S;
                 // Substring(1) drops the leading slash of the name, so "/D" becomes "D".
                 string borderStyleLocal = pdfobjChildW.ToString().Substring(1);
 
@@ -1310,9 +1314,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 {
                     float fDummyOut;
 
-                    var checkColor1 = float.TryParse(word[3], out fDummyOut);
-                    var checkColor2 = float.TryParse(word[4], out fDummyOut);
-                    var checkColor3 = float.TryParse(word[5], out fDummyOut);
+                    var checkColor1 = float.TryParse(word[3], NumberStyles.Float, CultureInfo.InvariantCulture, out fDummyOut);
+                    var checkColor2 = float.TryParse(word[4], NumberStyles.Float, CultureInfo.InvariantCulture, out fDummyOut);
+                    var checkColor3 = float.TryParse(word[5], NumberStyles.Float, CultureInfo.InvariantCulture, out fDummyOut);
 
                     if (checkColor1)
                     {
@@ -1322,9 +1326,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             {
                                 // Components are scaled from 0 to 1 up to 0 to 255. A component
                                 // outside 0 to 1 makes FromArgb throw.
-                                int rval = System.Convert.ToInt32(float.Parse(word[3]) * 255);
-                                int gval = System.Convert.ToInt32(float.Parse(word[4]) * 255);
-                                int bval = System.Convert.ToInt32(float.Parse(word[5]) * 255);
+                                int rval = System.Convert.ToInt32(float.Parse(word[3], CultureInfo.InvariantCulture) * 255);
+                                int gval = System.Convert.ToInt32(float.Parse(word[4], CultureInfo.InvariantCulture) * 255);
+                                int bval = System.Convert.ToInt32(float.Parse(word[5], CultureInfo.InvariantCulture) * 255);
 
                                 System.Drawing.Color color = System.Drawing.Color.FromArgb(rval, gval, bval);
                                 Style.FontColor = color;

@@ -1000,9 +1000,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             {
                                 bool addFlag = false;
 
-                                // Without /Opt, renumbering is needed only when the first kid's
-                                // value equals the new export value, or when a later kid repeats
-                                // the first kid's value.
+                                // Without /Opt, renumbering is needed only when a kid's value
+                                // equals the new export value, or when a later kid repeats the
+                                // first kid's value.
                                 if (k == null)
                                 {
                                     PdfString temps = null;
@@ -1016,7 +1016,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                         PdfString tmps = (PdfString)kj[i];
                                         if (i > 0)
                                         {
-                                            if (temps.ToUnicodeString().Equals(tmps.ToUnicodeString()))
+                                            if (temps.ToUnicodeString().Equals(tmps.ToUnicodeString()) || tmps.ToUnicodeString().Equals(ExportValue))
                                             {
                                                 addFlag = true;
                                             }
@@ -1363,16 +1363,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                                 {
                                                     mergedParent.Remove(PdfName.DV);
                                                     mergedParent.Remove(PdfName.V);
-                                                    tmpKidDỉct.Put(PdfName.AS, new PdfName("Off"));
+                                                    getstate.Put(PdfName.AS, new PdfName("Off"));
                                                     radioField.Put(PdfName.AS, new PdfName("Off"));
                                                 }
                                             }
-                                            else
+                                            else if (getstate.Get(PdfName.AS) != null && getstate.Get(PdfName.AS).ToString() != "/Off")
                                             {
-                                                // A kid with a different value keeps its own state
-                                                // as /V. The new widget starts off.
+                                                // A kid with a different value that is on keeps its
+                                                // state as /V. The new widget starts off.
                                                 mergedParent.Put(PdfName.V, new PdfName(state.Substring(1)));
-                                                tmpKidDỉct.Put(PdfName.AS, new PdfName(state.Substring(1)));
+                                                getstate.Put(PdfName.AS, new PdfName(state.Substring(1)));
                                                 radioField.Put(PdfName.AS, new PdfName("Off"));
                                             }
                                         }
@@ -1545,7 +1545,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
                 form = reader.AcroFields;
 
-                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) == FieldTypesEx.None)
+                // A name that no radio button field has, including one of a field of another
+                // type, is refused, and nothing is removed.
+                if (_pdfDocument.GetFieldType(this.Metadata.FieldName) != FieldTypesEx.RadioButton)
                 {
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return false;
@@ -1792,9 +1794,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             }
                             if (!indexfield)
                             {
-                                // Position matching uses the kid rect's lower-left corner in PDF
-                                // points, truncated to int. If several kids share the same corner,
-                                // the last match is chosen.
+                                // Position matching uses the kid rect's left edge and its top edge
+                                // measured from the top of the page, as Add takes them, in points
+                                // truncated to int. If several kids share the same corner, the last
+                                // match is chosen.
                                 int StartX = (int)this.Metadata.StartingX;
                                 int Starty = (int)this.Metadata.StartingY;
 
@@ -1811,7 +1814,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                         PdfArray resources = kid.GetAsArray(PdfName.RECT);
 
                                         xlocation = new PdfNumber(Convert.ToString(resources[0])).IntValue;
-                                        ylocation = new PdfNumber(Convert.ToString(resources[1])).IntValue;
+                                        ylocation = (int)(reader.GetPageSizeWithRotation(item.GetPage(i)).Height - new PdfNumber(Convert.ToString(resources[3])).FloatValue);
                                         if (Starty == ylocation && StartX == xlocation)
                                         {
                                             countin = i;
@@ -2034,7 +2037,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 {
                                     String val = obj.ToString();
                                     val = val.Substring(val.IndexOf("/") + 1);
-                                    fieldvalue = stringValue[int.Parse(val)].ToString();
+                                    fieldvalue = stringValue.GetAsString(int.Parse(val)).ToUnicodeString();
                                 }
                                 else
                                 {

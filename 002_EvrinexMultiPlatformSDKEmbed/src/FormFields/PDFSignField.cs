@@ -4,6 +4,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
     using iTextSharp.text.pdf;
     using Evrinex.MultiPlatformSDK.Embed.PDFDocuments;
     using System;
+    using System.Globalization;
     using System.Collections.Generic;
     using System.Drawing;
     using System.IO;
@@ -269,13 +270,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 st = parentDict.GetAsString(PdfName.TU);
                                 if (st != null)
                                 {
-                                    tooltip = st.ToString();
+                                    tooltip = st.ToUnicodeString();
                                 }
                             }
                         }
                         else
                         {
-                            tooltip = st.ToString();
+                            tooltip = st.ToUnicodeString();
                         }
 
                         Metadata.Tooltip = tooltip;
@@ -363,15 +364,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             PdfArray colorarray;
                             colorarray = apmk.GetAsArray(PdfName.BC);
-                            if (colorarray != null)
+                            if (colorarray != null && colorarray.Size > 0)
                             {
                                 // MK colour entries are 0..1 floats scaled to 0..255. For example,
                                 // 0.5 becomes 127.5, and Convert.ToInt32 rounds that half to even,
-                                // giving 128. Three components (RGB) are expected. Gray or CMYK
-                                // arrays of another length are not handled as such.
-                                int R = Convert.ToInt32(float.Parse(colorarray[0].ToString()) * 255);
-                                int G = Convert.ToInt32(float.Parse(colorarray[1].ToString()) * 255);
-                                int B = Convert.ToInt32(float.Parse(colorarray[2].ToString()) * 255);
+                                // giving 128. A one-entry gray array gives that value to all three
+                                // components, and an empty (transparent) array is skipped. CMYK
+                                // arrays are not handled as such.
+                                int R = Convert.ToInt32(float.Parse(colorarray[0].ToString(), CultureInfo.InvariantCulture) * 255);
+                                int G = Convert.ToInt32(float.Parse(colorarray[colorarray.Size < 3 ? 0 : 1].ToString(), CultureInfo.InvariantCulture) * 255);
+                                int B = Convert.ToInt32(float.Parse(colorarray[colorarray.Size < 3 ? 0 : 2].ToString(), CultureInfo.InvariantCulture) * 255);
                                 Color BorderColor;
                                 BorderColor = Color.FromArgb(R, G, B);
                                 Style.BorderColor = BorderColor;
@@ -379,13 +381,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             PdfArray backcolorarray;
                             backcolorarray = apmk.GetAsArray(PdfName.BG);
-                            if (backcolorarray != null)
+                            if (backcolorarray != null && backcolorarray.Size > 0)
                             {
                                 // This uses the same 0..1 to 0..255 scaling as the border colour,
                                 // for the fill (BG).
-                                int R = Convert.ToInt32(float.Parse(backcolorarray[0].ToString()) * 255);
-                                int G = Convert.ToInt32(float.Parse(backcolorarray[1].ToString()) * 255);
-                                int B = Convert.ToInt32(float.Parse(backcolorarray[2].ToString()) * 255);
+                                int R = Convert.ToInt32(float.Parse(backcolorarray[0].ToString(), CultureInfo.InvariantCulture) * 255);
+                                int G = Convert.ToInt32(float.Parse(backcolorarray[backcolorarray.Size < 3 ? 0 : 1].ToString(), CultureInfo.InvariantCulture) * 255);
+                                int B = Convert.ToInt32(float.Parse(backcolorarray[backcolorarray.Size < 3 ? 0 : 2].ToString(), CultureInfo.InvariantCulture) * 255);
                                 Color FillColor;
                                 FillColor = Color.FromArgb(R, G, B);
                                 Style.FillColor = FillColor;
@@ -423,18 +425,18 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             if (len > 5)
                             {
 
-                                bool flag1 = float.TryParse(charray[3], out X);
-                                bool flag2 = float.TryParse(charray[4], out X);
-                                bool flag3 = float.TryParse(charray[5], out X);
+                                bool flag1 = float.TryParse(charray[3], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
+                                bool flag2 = float.TryParse(charray[4], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
+                                bool flag3 = float.TryParse(charray[5], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
                                 if (flag1 == true)
                                 {
                                     if (flag2 == true)
                                     {
                                         if (flag3 == true)
                                         {
-                                            int R = Convert.ToInt32(float.Parse(charray[3]) * 255);
-                                            int G = Convert.ToInt32(float.Parse(charray[4]) * 255);
-                                            int B = Convert.ToInt32(float.Parse(charray[5]) * 255);
+                                            int R = Convert.ToInt32(float.Parse(charray[3], CultureInfo.InvariantCulture) * 255);
+                                            int G = Convert.ToInt32(float.Parse(charray[4], CultureInfo.InvariantCulture) * 255);
+                                            int B = Convert.ToInt32(float.Parse(charray[5], CultureInfo.InvariantCulture) * 255);
                                             Color fontColor;
                                             fontColor = Color.FromArgb(R, G, B);
                                             Style.FontColor = fontColor;
@@ -634,7 +636,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                                 // Names are appended to FieldList without clearing
                                                 // it first. FieldList is emptied only when Add
                                                 // finishes.
-                                                this._readOnlyFormField.FieldList.Add(list[index].ToString());
+                                                this._readOnlyFormField.FieldList.Add(list.GetAsString(index).ToUnicodeString());
                                             }
                                         }
                                         
@@ -648,7 +650,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                         {
                                             for (int index = 0; index < list.Size; index++)
                                             {
-                                                this._readOnlyFormField.FieldList.Add(list[index].ToString());
+                                                this._readOnlyFormField.FieldList.Add(list.GetAsString(index).ToUnicodeString());
                                             }
                                         }
                                     }
@@ -686,8 +688,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 foreach (XmlNode node in lockFieldNode[0].ChildNodes)
                 {
                     // The first character of the "use" reference is dropped before comparing with
-                    // the id. For example, "#lock1" matches id "lock1".
-                    if (node.Attributes["id"].Value.ToString() == ReferenceNumber.Substring(1))
+                    // the id. For example, "#lock1" matches id "lock1". A child without an id, or
+                    // a manifest without "use", matches nothing.
+                    XmlAttribute id = node.Attributes == null ? null : node.Attributes["id"];
+                    if (id != null && ReferenceNumber.Length > 0 && id.Value == ReferenceNumber.Substring(1))
                     {
 
                         foreach (XmlNode lockcNodes in node.ChildNodes)
@@ -696,10 +700,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             this._readOnlyFormField.FieldList.Add(lockcNodes.InnerText);
                         }
 
-                    }
-                    // The search stops at the first entry that has contributed field names.
-                    if (_readOnlyFormField.FieldList.Count > 0)
-                    {
+                        // The search stops at the entry that the reference names.
                         break;
                     }
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -278,11 +279,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 // The widget rotation is the requested orientation plus the page's own rotation,
                 // so the text stays upright on a rotated page. Example: orientation 90 on a page
-                // rotated 270 gives 360, which is kept. Only totals above 360 go back to 0.
+                // rotated 270 gives 360, which is kept. Only totals above 360 drop a full turn, so
+                // orientation 180 on a page rotated 270 gives 90.
                 rotation += pdfReader.GetPageRotation(Metadata.PageNumber);
                 if (rotation > 360)
                 {
-                    rotation = 0;
+                    rotation -= 360;
                 }
 
                 using (MemoryStream memoryStream = new MemoryStream())
@@ -435,10 +437,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             }
                             else
                             {
-                                // With single line on, ReadOnly together with Required also adds
-                                // the Multiline bit 4096. Each other combination adds only its own
-                                // bit.
-                                if (Metadata.ReadOnly && Metadata.Required) { properties = properties + 1 + 2 + 4096; }
+                                // With single line on, each of ReadOnly and Required adds only its
+                                // own bit.
+                                if (Metadata.ReadOnly && Metadata.Required) { properties = properties + 1 + 2; }
                                 else if (Metadata.ReadOnly) { properties += 1; }
                                 else if (Metadata.Required) { properties += 2; }
                                 if (_passwordField) { properties = properties + 8192 + 4194304; }
@@ -478,16 +479,15 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     return false;
                                 }
 
-                                // Setting comb here replaces every flag built above with the Comb
-                                // bit alone, so ReadOnly, Required, Password and DoNotScroll are
-                                // not kept in this branch.
-                                properties = 16777216;
+                                // The Comb bit joins the flags built above, so ReadOnly, Required,
+                                // Password and DoNotScroll are kept in this branch too.
+                                properties |= 16777216;
                                 d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
                             }
 
                             else
                             {
-                                int properyVal = fieldValue.GetAsNumber(iTextSharp.text.pdf.PdfName.FF).IntValue;
+                                int properyVal = fieldValue.GetAsNumber(iTextSharp.text.pdf.PdfName.FF)?.IntValue ?? 0;
 
                                 if (_applyCharLimit)
                                 {
@@ -520,11 +520,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // has no value or still holds its old default. A value that the user
                             // typed and that differs from the old default is kept, unless the old
                             // default also differs from the new one.
-                            if (val == null || val.ToUnicodeString() == previousVal.ToUnicodeString())
+                            if (val == null || val.ToUnicodeString() == previousVal?.ToUnicodeString())
                             {
                                 d.Put(iTextSharp.text.pdf.PdfName.V, new iTextSharp.text.pdf.PdfString(defaultVal, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
                             }
-                            else if (previousVal.ToUnicodeString() != _defaultValue)
+                            else if (previousVal?.ToUnicodeString() != _defaultValue)
                             {
                                 d.Put(iTextSharp.text.pdf.PdfName.V, new iTextSharp.text.pdf.PdfString(defaultVal, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
                             }
@@ -671,8 +671,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             iTextSharp.text.pdf.PdfArray pdfarrRect = values.GetAsArray(iTextSharp.text.pdf.PdfName.RECT);
                             // The old widget's appearance is rebuilt from its own Rect, border, DA
                             // and MK entries, so it matches the new parent's value and flags.
-                            iTextSharp.text.Rectangle txtFieldRect = new iTextSharp.text.Rectangle(float.Parse(pdfarrRect[0].ToString()),
-                                float.Parse(pdfarrRect[1].ToString()), float.Parse(pdfarrRect[2].ToString()), float.Parse(pdfarrRect[3].ToString()));
+                            iTextSharp.text.Rectangle txtFieldRect = new iTextSharp.text.Rectangle(float.Parse(pdfarrRect[0].ToString(), CultureInfo.InvariantCulture),
+                                float.Parse(pdfarrRect[1].ToString(), CultureInfo.InvariantCulture), float.Parse(pdfarrRect[2].ToString(), CultureInfo.InvariantCulture), float.Parse(pdfarrRect[3].ToString(), CultureInfo.InvariantCulture));
 
                             iTextSharp.text.pdf.TextField txtFld = new iTextSharp.text.pdf.TextField(pdfStamper.Writer, txtFieldRect, Metadata.FieldName);
                             SetChildAppearance(ref txtFld, values);
@@ -722,8 +722,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     iTextSharp.text.pdf.PdfArray pdfRectArr = kidsValue.GetAsArray(iTextSharp.text.pdf.PdfName.RECT);
                                     iTextSharp.text.pdf.PdfDictionary kidsMKDict = kidsValue.GetAsDict(iTextSharp.text.pdf.PdfName.MK);
                                     iTextSharp.text.Rectangle kidsRect =
-                                        new iTextSharp.text.Rectangle(float.Parse(pdfRectArr[0].ToString()),
-                                        float.Parse(pdfRectArr[1].ToString()), float.Parse(pdfRectArr[2].ToString()), float.Parse(pdfRectArr[3].ToString()));
+                                        new iTextSharp.text.Rectangle(float.Parse(pdfRectArr[0].ToString(), CultureInfo.InvariantCulture),
+                                        float.Parse(pdfRectArr[1].ToString(), CultureInfo.InvariantCulture), float.Parse(pdfRectArr[2].ToString(), CultureInfo.InvariantCulture), float.Parse(pdfRectArr[3].ToString(), CultureInfo.InvariantCulture));
 
                                     iTextSharp.text.pdf.TextField txtFld = new iTextSharp.text.pdf.TextField(pdfStamper.Writer, kidsRect, Metadata.FieldName);
 
@@ -808,10 +808,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
                 pdfFormFields = pdfReader.AcroFields;
-                if (_pdfDocument.GetFieldType(Metadata.FieldName) == FieldTypesEx.None)
+                if (_pdfDocument.GetFieldType(Metadata.FieldName) != FieldTypesEx.TextBox)
                 {
-                    // Delete returns true even when the named field is not a text box. In that
-                    // case nothing is removed.
+                    // A name that no text box has, including one of a field of another type, is
+                    // refused, and nothing is removed.
                     _errorMessage = ERROR_MSG_FIELD_NAME_NOT_EXIST;
                     return false;
                 }
@@ -1265,15 +1265,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         if (alignment != null)
                         {
                             // Q of 1 means centered and 2 means right. Any other value, 0
-                            // included, is treated here as Right, and Left is used only when Q is
-                            // missing.
+                            // included, is Left, as a missing Q is.
                             if (alignment.IntValue == 1)
                             {
                                 _textAlignOpttions = TextAlignOptions.Center;
                             }
                             else
                             {
-                                _textAlignOpttions = TextAlignOptions.Right;
+                                _textAlignOpttions = alignment.IntValue == 2 ? TextAlignOptions.Right : TextAlignOptions.Left;
                             }
                         }
                         else
@@ -1381,7 +1380,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
             if (txtDic.GetAsDict(iTextSharp.text.pdf.PdfName.BS) != null)
             {
-                iTextSharp.text.pdf.PdfObject pdfObj = txtDic.GetAsDict(iTextSharp.text.pdf.PdfName.BS).Get(iTextSharp.text.pdf.PdfName.S);
+                // A border dictionary without a style is solid.
+                iTextSharp.text.pdf.PdfObject pdfObj = txtDic.GetAsDict(iTextSharp.text.pdf.PdfName.BS).Get(iTextSharp.text.pdf.PdfName.S) ?? iTextSharp.text.pdf.PdfName.S;
 
                 // A PDF name prints with a leading slash, so Substring(1) leaves the bare style
                 // letter, for example "/D" becomes "D".
@@ -1447,16 +1447,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 if (totalItem > 5)
                 {
                     float number;
-                    bool red = float.TryParse(arr[3], out number);
-                    bool green = float.TryParse(arr[4], out number);
-                    bool blue = float.TryParse(arr[5], out number);
+                    bool red = float.TryParse(arr[3], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+                    bool green = float.TryParse(arr[4], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+                    bool blue = float.TryParse(arr[5], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
                     if (red && green && blue)
                     {
                         // Colour parts are scaled to the 0 to 255 range that Color.FromArgb needs.
                         // Values outside 0 to 1 would make FromArgb throw.
-                        int r = Convert.ToInt32((float.Parse(arr[3]) * 255));
-                        int g = Convert.ToInt32((float.Parse(arr[4]) * 255));
-                        int b = Convert.ToInt32((float.Parse(arr[5]) * 255));
+                        int r = Convert.ToInt32((float.Parse(arr[3], CultureInfo.InvariantCulture) * 255));
+                        int g = Convert.ToInt32((float.Parse(arr[4], CultureInfo.InvariantCulture) * 255));
+                        int b = Convert.ToInt32((float.Parse(arr[5], CultureInfo.InvariantCulture) * 255));
                         Color color = Color.FromArgb(r, g, b);
                         txtField.TextColor = new iTextSharp.text.BaseColor(color);
                     }
@@ -1524,15 +1524,15 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             iTextSharp.text.pdf.PdfObject[] collection = arr.ToArray();
 
             float[] colorValues = new float[4];
-            colorValues[0] = Convert.ToSingle(collection[0].ToString());
+            colorValues[0] = Convert.ToSingle(collection[0].ToString(), CultureInfo.InvariantCulture);
 
             iTextSharp.text.BaseColor retBaseColor = null;
             // An array of three or more entries is read as RGB. A shorter array is read as grey,
             // with its first value used for all three channels.
             if (collection.Length > 2)
             {
-                colorValues[1] = Convert.ToSingle(collection[1].ToString());
-                colorValues[2] = Convert.ToSingle(collection[2].ToString());
+                colorValues[1] = Convert.ToSingle(collection[1].ToString(), CultureInfo.InvariantCulture);
+                colorValues[2] = Convert.ToSingle(collection[2].ToString(), CultureInfo.InvariantCulture);
                 retBaseColor = new iTextSharp.text.BaseColor(colorValues[0], colorValues[1], colorValues[2]);
             }
             else

@@ -80,8 +80,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
                 catch
                 {
-                    // A reader failure returns at once and leaves the list unchanged, unlike the
-                    // other failures, which clear it.
+                    // A reader failure returns at once and leaves the list unchanged, as the
+                    // other failures do.
                     _errorMessage = ERROR_MSG_BAD_DOC;
                     return false;
                 }                
@@ -91,8 +91,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 if (fieldInfo == null)
                 {
-                    // Thrown as a plain Exception and handled by the general catch, which also
-                    // clears the list.
+                    // Thrown as a plain Exception and handled by the general catch.
                     throw new Exception(name + " " + ERROR_MSG_FIELD_NOT_FOUND);
                 }
 
@@ -103,15 +102,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             catch (ArgumentException argEx)
             {
                 _errorMessage = argEx.Message;
-                // Any rejected add, including an empty or duplicate name, empties the whole list,
-                // so earlier successful adds are lost too.
-                _fieldList.Clear();
+                // A rejected add, such as an empty or duplicate name, keeps the names accepted
+                // before it.
                 return false;
             }
             catch (Exception ex)
             {
                 _errorMessage = ex.Message;
-                _fieldList.Clear();
                 return false;
             }
         }

@@ -1006,7 +1006,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                     _errorMessage = ERROR_MSG_BAD_DOC;
                     return false;
                 }
-                XfaForm xfaForm = new XfaForm(_pdfDocument.GetReader());
+                XfaForm xfaForm = new XfaForm(pdfReader);
                 // The None list type leaves the document untouched, and this method then
                 // just returns true.
                 if (signField.ReadOnlyFormFields.FieldListType != FieldListTypes.None)
@@ -2296,7 +2296,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                     }
                 }
 
-
+                font.Dispose();
             } while (!(fontSize < MINFONTSIZE) && (stop != false));
             strLine1 = strLine1Temp;
             strLine2 = strLine2Temp;

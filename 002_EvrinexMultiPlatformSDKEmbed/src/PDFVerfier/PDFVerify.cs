@@ -303,8 +303,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
         }
 
         /// <summary>
-        /// Builds the trust anchors from the local machine ROOT and CA stores on every call, then
-        /// checks the signer chain at the signing date instead of the current time.
+        /// Builds the trust anchors from the local machine ROOT store on every call, then checks
+        /// the signer chain at the signing date instead of the current time.
         /// </summary>
         public ICertificateVerificationDetails VerifyCertificate(string fieldName)
         {
@@ -329,21 +329,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                 int count = 0;
                 while (certs != IntPtr.Zero)
                 {
-                    // Each new certificate is inserted at the front of the CA block, so the order
-                    // differs from the enumeration order. Only membership matters for
-                    // verification.
-                    x509Col.Insert(count++, new X509Certificate(certs));
-                    certs = CertEnumCertificatesInStore(storeProv, certs);
-                }
-
-                CertCloseStore(storeProv, 0);
-                // Intermediate CA certificates are added to the same trusted list as the roots, so
-                // a chain that ends at a locally stored CA also passes.
-                storeProv = CertOpenStore(CERT_STORE_PROV_SYSTEM, 0, 0, CERT_SYSTEM_STORE_LOCAL_MACHINE, "CA");
-                certs = CertEnumCertificatesInStore(storeProv, IntPtr.Zero);
-                count = 0;
-                while (certs != IntPtr.Zero)
-                {
+                    // Only membership matters for verification, not the order.
                     x509Col.Insert(count++, new X509Certificate(certs));
                     certs = CertEnumCertificatesInStore(storeProv, certs);
                 }
@@ -878,7 +864,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
             certDetail.SetBeginDate(cert.NotBefore);
             certDetail.SetEndDate(cert.NotAfter);
             certDetail.SetPublicKey(cert.GetPublicKeyString());
-            certDetail.SetPublicKeyAlgorithm(cert.PublicKey.Oid.FriendlyName + " (" + cert.PublicKey.Key.KeySize.ToString() + " bits)");
+            // .NET gives no key object for an elliptic-curve key, so its size is the curve order's.
+            Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters ecKey = new X509CertificateParser().ReadCertificate(cert.RawData).GetPublicKey() as Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters;
+            certDetail.SetPublicKeyAlgorithm(cert.PublicKey.Oid.FriendlyName + " (" + (ecKey != null ? ecKey.Parameters.N.BitLength : cert.PublicKey.Key.KeySize).ToString() + " bits)");
             certDetail.SetSignatureAlgorithm(cert.SignatureAlgorithm.FriendlyName + " (" + cert.SignatureAlgorithm.Value + ")");
             certDetail.SetRawCertificateData(cert.GetRawCertData());
             return certDetail;
