@@ -282,8 +282,10 @@ namespace pDoc_FormData_Tool
 				sf.Alignment = StringAlignment.Near;
 				using (Font f = new System.Drawing.Font(FONTNAME, fontSize, FontStyle.Underline))
 				{
-					System.Drawing.SolidBrush backBrush = new SolidBrush(Color.FromArgb(245, 245, 245));
-					e.Graphics.FillRectangle(backBrush, e.Bounds);
+					using (System.Drawing.SolidBrush backBrush = new SolidBrush(Color.FromArgb(245, 245, 245)))
+					{
+						e.Graphics.FillRectangle(backBrush, e.Bounds);
+					}
 					e.Graphics.DrawString(e.Header.Text, f, Brushes.Black, e.Bounds, sf);
 				}
 			}
@@ -345,7 +347,9 @@ namespace pDoc_FormData_Tool
 			}
 			// 12 pt when maximized and 9 pt otherwise, the same sizes both owner-draw handlers
 			// use.
+			System.Drawing.Font previousFont = lvwFormFieldInfo.Font;
 			lvwFormFieldInfo.Font = new System.Drawing.Font(FONTNAME, fontSize);
+			previousFont.Dispose();
 			lvwFormFieldInfo.Visible = true;
 			this.Refresh();
 		}
@@ -365,8 +369,8 @@ namespace pDoc_FormData_Tool
                     return;
                 }
                 // An encrypted document is recognised only when the exception message equals
-                // SECURE_DOC_EXCEPTION exactly. Any other exception from this first attempt is not
-                // reported here, and the path box is still filled in at the end.
+                // SECURE_DOC_EXCEPTION exactly. Any other exception from this first attempt shows
+                // the bad-document message and clears the path box and the list.
                 try
                 {
 					// Get pDoc document without password
@@ -390,10 +394,12 @@ namespace pDoc_FormData_Tool
 							if (result != DialogResult.OK)
 							{
 								// Cancel returns before the path box is updated.
+								frmPassword.Dispose();
 								return;
 							}
 							// Fetch password entered
 							string password = frmPassword.SecurePwd;
+							frmPassword.Dispose();
 							// Try loading the document with the provided password
 							try
 							{
@@ -417,6 +423,13 @@ namespace pDoc_FormData_Tool
 								break;
 							}		
 						};
+					}
+					else
+					{
+						txtPDFPath.Text = "";
+						lvwFormFieldInfo.Items.Clear();
+						ShowMessage(MSG_BAD_DOC, true);
+						return;
 					}
                 						        	
                 }                
@@ -660,15 +673,11 @@ namespace pDoc_FormData_Tool
                 fieldTypeElement.InnerText = fieldType;
                 XmlElement fieldValueElement = _xmlDoc.CreateElement("FieldValue");
                 // A null or empty value leaves FieldValue empty, but the element is still
-                // appended, so every Field has all four children.
+                // appended, so every Field has all four children. Line breaks are kept as they
+                // are; the XML writer escapes whatever needs it.
                 if (!string.IsNullOrEmpty(fieldValue))
                 {
-                    string tempData = fieldValue;
-                    if (tempData.Contains("\n"))
-                    {
-                        tempData = tempData.Replace("\n", "&#xA;");
-                    }
-                    fieldValueElement.InnerText = tempData;
+                    fieldValueElement.InnerText = fieldValue;
                 }
                 XmlElement fieldOptionsElement = _xmlDoc.CreateElement("FieldOptions");
                 if (!string.IsNullOrEmpty(fieldOptValue))

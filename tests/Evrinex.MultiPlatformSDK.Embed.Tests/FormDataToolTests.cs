@@ -16,7 +16,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
     {
         private static object Member(frmpDocFormDataTool form, string name)
         {
-            return typeof(frmpDocFormDataTool).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            return typeof(frmpDocFormDataTool).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(form);
         }
 
         [Fact]
@@ -52,7 +52,30 @@ namespace Evrinex.MultiPlatformSDK.Embed.Tests
                 var saved = XDocument.Load(xmlPath).Root.Elements("Field")
                     .Select(field => string.Join("|", field.Elements().Select(element => element.Name + "=" + element.Value))).ToArray();
                 Assert.Equal(8, saved.Length);
+                Assert.Equal("FieldName=Notes|FieldType=Text Box (Multiline)|FieldValue=Line one\nLine two|FieldOptions=", saved[1]);
                 Assert.Equal("FieldName=SignedSig|FieldType=Signature|FieldValue=Signed Signature|FieldOptions=Test Signer", saved[6]);
+
+                // A file that is no PDF says so, and leaves neither its path nor the last listing.
+                string badPath = Path.Combine(Path.GetTempPath(), "FormDataToolNoPdf.pdf");
+                File.WriteAllText(badPath, "no PDF");
+                var messages = new System.Collections.Generic.List<string>();
+                using (var closer = new Timer { Interval = 200 })
+                {
+                    closer.Tick += (sender, e) =>
+                    {
+                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(open => open != form).ToArray())
+                        {
+                            messages.AddRange(dialog.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(field => field.GetValue(dialog)).OfType<string>());
+                            dialog.Close();
+                        }
+                    };
+                    closer.Start();
+                    typeof(frmpDocFormDataTool).GetMethod("OpenPDFFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { badPath });
+                }
+
+                Assert.Contains(Member(form, "MSG_BAD_DOC"), messages);
+                Assert.Equal("", ((TextBox)Member(form, "txtPDFPath")).Text);
+                Assert.Empty(((ListView)Member(form, "lvwFormFieldInfo")).Items);
             }
         }
     }
