@@ -156,8 +156,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 int fflags1;
                 PdfArray kidArray;
                 PdfDictionary kidDic;
-                PdfDictionary pageDict;
-                PdfArray annotsArray;
+                PdfArray fieldsArray;
                 try
                 {
                     // trying to open the existing pdf file
@@ -554,11 +553,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 // widget2 is a field without a widget, so AddAnnotation listed it
                                 // in AcroForm /Fields and not on the page. The original widget is
                                 // now its kid, so its own entry leaves /Fields.
-                                annotsArray = ((PdfDictionary)PdfReader.GetPdfObject(pdfReader.Catalog.Get(PdfName.ACROFORM))).GetAsArray(PdfName.FIELDS);
-                                int originalIndex = annotsArray.ArrayList.ToList().FindIndex(entry => entry is PdfIndirectReference && ((PdfIndirectReference)entry).Number == item.GetWidgetRef(0).Number);
+                                fieldsArray = ((PdfDictionary)PdfReader.GetPdfObject(pdfReader.Catalog.Get(PdfName.ACROFORM))).GetAsArray(PdfName.FIELDS);
+                                int originalIndex = fieldsArray.ArrayList.ToList().FindIndex(entry => entry is PdfIndirectReference && ((PdfIndirectReference)entry).Number == item.GetWidgetRef(0).Number);
                                 if (originalIndex >= 0)
                                 {
-                                    annotsArray.Remove(originalIndex);
+                                    fieldsArray.Remove(originalIndex);
                                 }
                                 #endregion
                             }
