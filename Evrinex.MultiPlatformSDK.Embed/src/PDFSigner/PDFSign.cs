@@ -795,7 +795,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 PdfDictionary dic2 = new PdfDictionary();
                 dic2.Put(PdfName.CONTENTS, new PdfString(paddedSig).SetHexWriting(true));
                 _signatureInfo.SetContents(hexstring);
-                // Close writes Contents into the gap left by PreClose. The ranges hashed at 726
+                // Close writes Contents into the gap left by PreClose. The ranges hashed above
                 // must be the ones from GetRangeStream, so nothing in the document may change
                 // between PreClose and Close.
                 sap.Close(dic2);
@@ -1681,7 +1681,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
             catch (Exception ex)
             {
                 // On failure, bytesSigned may still hold patched bytes if the error occurred after
-                // line 1529, so the return value and ErrorMessage must both be checked.
+                // they were written, so the return value and ErrorMessage must both be checked.
                 _errorMessage = ex.Message;
             }
             finally
@@ -2255,8 +2255,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 strLine2Temp = string.Empty;
                 stop = false;
               
-                // The font size is passed as points, while the width is compared in pixels from
-                // line 1935.
+                // The font size is passed as points, while the width is compared in pixels as
+                // GetAppearanceFontSize converts it.
                 System.Drawing.Font font = new System.Drawing.Font(FontFamily.GenericSansSerif, fontSize);
                  bool afterSpace = false;
                  WriteDebugLog("Before calling Measure string");
