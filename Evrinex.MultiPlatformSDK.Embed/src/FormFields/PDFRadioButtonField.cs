@@ -583,7 +583,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // This is the existing radio group content...
                             PdfDictionary radioGroupDictionary = item.GetValue(0);
 
-                            PdfDictionary tmpKidDỉct = null;
+                            PdfDictionary tmpKidDict = null;
                             PdfObject radioButtonStateObj = null;
                             PdfDictionary tmpButtonState = null;
 
@@ -675,8 +675,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                             // renamed, and the loop breaks right after.
                                             for (int i = 0; i < currentKids.Size && i < kidsArray.Size; ++i)
                                             {
-                                                tmpKidDỉct = kidsArray.GetAsDict(i);
-                                                tmpButtonState = tmpKidDỉct.GetAsDict(PdfName.AP);
+                                                tmpKidDict = kidsArray.GetAsDict(i);
+                                                tmpButtonState = tmpKidDict.GetAsDict(PdfName.AP);
                                                 // This replaces appNButton, so anything later that
                                                 // reads appNButton sees the last kid's dictionary,
                                                 // not the original one.
@@ -775,17 +775,17 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     {
                                         radioGroup.Remove(PdfName.DV);
                                         radioGroup.Remove(PdfName.V);
-                                        // tmpKidDỉct was set only inside the renumbering loop. It
+                                        // tmpKidDict was set only inside the renumbering loop. It
                                         // refers to the last kid processed there.
-                                        tmpKidDỉct.Put(PdfName.AS, new PdfName("Off"));
+                                        tmpKidDict.Put(PdfName.AS, new PdfName("Off"));
                                         radioField.Put(PdfName.AS, new PdfName("Off"));
                                     }
                                     if (!_unison)
                                     {
-                                        radioButtonStateObj = tmpKidDỉct.Get(PdfName.AS);
+                                        radioButtonStateObj = tmpKidDict.Get(PdfName.AS);
                                         if (radioButtonStateObj != null && radioButtonStateObj.ToString() != "/Off")
                                         {
-                                            radioGroupFieldAP = tmpKidDỉct.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
+                                            radioGroupFieldAP = tmpKidDict.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
                                             foreach (PdfName key in radioGroupFieldAP.Keys)
                                             {
                                                 if (key.ToString() != "/Off")
@@ -795,7 +795,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                             }
 
                                             state = state.Substring(state.IndexOf("/") + 1);
-                                            tmpKidDỉct.Put(PdfName.AS, new PdfName(state));
+                                            tmpKidDict.Put(PdfName.AS, new PdfName(state));
 
                                             // /V and /DV follow the old kid's state only when the
                                             // group's flags do not mark it as unison.
@@ -953,7 +953,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             PdfObject checkbtnvalue = null;
                             PdfArray kj = new PdfArray();
 
-                            PdfDictionary tmpKidDỉct = null,
+                            PdfDictionary tmpKidDict = null,
                                 tmpButtonState = null;
 
                             PdfArray currentKids = null,
@@ -966,10 +966,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 // becomes /Opt if renumbering is needed.
                                 for (int i = 0; i < kidsArray.Size; i++)
                                 {
-                                    tmpKidDỉct = kidsArray.GetAsDict(i);
-                                    if (tmpKidDỉct != null)
+                                    tmpKidDict = kidsArray.GetAsDict(i);
+                                    if (tmpKidDict != null)
                                     {
-                                        tmpButtonState = tmpKidDỉct.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
+                                        tmpButtonState = tmpKidDict.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
                                         if (tmpButtonState != null)
                                         {
                                             foreach (PdfName key in tmpButtonState.Keys)
@@ -1066,7 +1066,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                 if (addFlag)
                                 {
-                                    checkbtnvalue = tmpKidDỉct.Get(PdfName.AS);
+                                    checkbtnvalue = tmpKidDict.Get(PdfName.AS);
                                     if (checkbtnvalue != null)
                                     {
                                         currentKids = mergedParent.GetAsArray(PdfName.OPT);
@@ -1086,8 +1086,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                                 // its position.
                                                 for (int i = 0; i < currentKids.Size && i < kidsArray.Size; ++i)
                                                 {
-                                                    tmpKidDỉct = kidsArray.GetAsDict(i);
-                                                    tmpButtonState = tmpKidDỉct.GetAsDict(PdfName.AP);
+                                                    tmpKidDict = kidsArray.GetAsDict(i);
+                                                    tmpButtonState = tmpKidDict.GetAsDict(PdfName.AP);
                                                     tmpbutton = tmpButtonState.GetAsDict(PdfName.N);
 
                                                     foreach (PdfName key in tmpbutton.Keys)
@@ -1120,8 +1120,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     k = mergedParent.GetAsArray(PdfName.OPT);
                                     for (int i = 0; i < kidsArray.Size; ++i)
                                     {
-                                        tmpKidDỉct = kidsArray.GetAsDict(i);
-                                        tmpButtonState = tmpKidDỉct.GetAsDict(PdfName.AP);
+                                        tmpKidDict = kidsArray.GetAsDict(i);
+                                        tmpButtonState = tmpKidDict.GetAsDict(PdfName.AP);
                                         tmpbutton = tmpButtonState.GetAsDict(PdfName.N);
                                         string temp = k[i].ToString();
                                         temp = temp.Substring(temp.IndexOf("/") + 1);
@@ -1200,7 +1200,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     {
                                         mergedParent.Put(PdfName.V, new PdfName(state));
                                         mergedParent.Put(PdfName.DV, new PdfName(state));
-                                        checkbtnvalue = tmpKidDỉct.Get(PdfName.AS);
+                                        checkbtnvalue = tmpKidDict.Get(PdfName.AS);
                                         radioField.Put(PdfName.AS, new PdfName(state));
                                     }
                                     if (!_unison)
@@ -1209,11 +1209,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                         // switched off, so only the new widget is selected.
                                         for (int i = 0; i < kidsArray.Size; ++i)
                                         {
-                                            tmpKidDỉct = kidsArray.GetAsDict(i);
-                                            checkbtnvalue = tmpKidDỉct.Get(PdfName.AS);
+                                            tmpKidDict = kidsArray.GetAsDict(i);
+                                            checkbtnvalue = tmpKidDict.Get(PdfName.AS);
                                             if (checkbtnvalue != null)
                                             {
-                                                tmpKidDỉct.Put(PdfName.AS, new PdfName("Off"));
+                                                tmpKidDict.Put(PdfName.AS, new PdfName("Off"));
                                             }
                                         }
 
@@ -1228,16 +1228,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     {
                                         mergedParent.Remove(PdfName.DV);
                                         mergedParent.Remove(PdfName.V);
-                                        tmpKidDỉct.Put(PdfName.AS, new PdfName("Off"));
+                                        tmpKidDict.Put(PdfName.AS, new PdfName("Off"));
                                         radioField.Put(PdfName.AS, new PdfName("Off"));
                                     }
 
                                     if (!_unison)
                                     {
-                                        checkbtnvalue = tmpKidDỉct.Get(PdfName.AS);
+                                        checkbtnvalue = tmpKidDict.Get(PdfName.AS);
                                         if (checkbtnvalue != null && checkbtnvalue.ToString() != "/Off")
                                         {
-                                            radioGroupFieldAP = tmpKidDỉct.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
+                                            radioGroupFieldAP = tmpKidDict.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
                                             foreach (PdfName key in radioGroupFieldAP.Keys)
                                             {
                                                 if (key.ToString() != "/Off")
@@ -1247,7 +1247,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                             }
 
                                             state = state.Substring(state.IndexOf("/") + 1);
-                                            tmpKidDỉct.Put(PdfName.AS, new PdfName(state));
+                                            tmpKidDict.Put(PdfName.AS, new PdfName(state));
 
                                             // Whether the parent's /V and /DV follow the surviving
                                             // kid depends on the unison flag read from the
@@ -1301,7 +1301,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                         mergedParent.Put(PdfName.V, new PdfName(ExportValue));
                                         mergedParent.Put(PdfName.DV, new PdfName(ExportValue));
-                                        checkbtnvalue = tmpKidDỉct.Get(PdfName.AS);
+                                        checkbtnvalue = tmpKidDict.Get(PdfName.AS);
                                         radioField.Put(PdfName.AS, new PdfName(ExportValue));
                                     }
 
@@ -1309,12 +1309,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     {
                                         mergedParent.Put(PdfName.V, new PdfName(_exportValue));
                                         mergedParent.Put(PdfName.DV, new PdfName(_exportValue));
-                                        checkbtnvalue = tmpKidDỉct.Get(PdfName.AS);
+                                        checkbtnvalue = tmpKidDict.Get(PdfName.AS);
 
                                         for (int i = 0; i < kidsArray.Size; ++i)
                                         {
-                                            tmpKidDỉct = kidsArray.GetAsDict(i);
-                                            tmpKidDỉct.Put(PdfName.AS, new PdfName("Off"));
+                                            tmpKidDict = kidsArray.GetAsDict(i);
+                                            tmpKidDict.Put(PdfName.AS, new PdfName("Off"));
                                         }
 
                                         radioField.Put(PdfName.AS, new PdfName(_exportValue));
@@ -1382,8 +1382,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     {
                                         PdfObject check = mergedParent.Get(PdfName.V);
                                         PdfObject checkv = mergedParent.Get(PdfName.DV);
-                                        checkbtnvalue = tmpKidDỉct.Get(PdfName.AS);
-                                        tmpbutton = tmpKidDỉct.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
+                                        checkbtnvalue = tmpKidDict.Get(PdfName.AS);
+                                        tmpbutton = tmpKidDict.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
                                         foreach (PdfName key in tmpbutton.Keys)
                                         {
                                             if (key.ToString() != "/Off")
@@ -1400,11 +1400,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                         {
                                             mergedParent.Put(PdfName.DV, new PdfName(state));
                                             mergedParent.Put(PdfName.V, new PdfName(state));
-                                            tmpKidDỉct.Put(PdfName.AS, new PdfName(state));
+                                            tmpKidDict.Put(PdfName.AS, new PdfName(state));
                                         }
                                         else
                                         {
-                                            tmpKidDỉct.Put(PdfName.AS, new PdfName("Off"));
+                                            tmpKidDict.Put(PdfName.AS, new PdfName("Off"));
                                         }
 
                                         radioField.Put(PdfName.AS, new PdfName("Off"));
