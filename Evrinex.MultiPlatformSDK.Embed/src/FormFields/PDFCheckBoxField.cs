@@ -607,8 +607,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             try
             {
                 // Deleting is refused on any signed document, in the same way as adding.
-                List<string> lst2 = _pdfDocument.GetFieldList(FieldTypes.SignedSignature);
-                if (lst2 != null && lst2.Count > 0)
+                List<string> signedSignatures = _pdfDocument.GetFieldList(FieldTypes.SignedSignature);
+                if (signedSignatures != null && signedSignatures.Count > 0)
                 {
                     _errorMessage = ERROR_MSG_SIGNED_DOC_DELETE;
                     return false;
@@ -912,8 +912,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             }
 
             PdfContentByte cb = stamper.GetUnderContent(Metadata.PageNumber);
-            BaseFont timesroman = null;
-            timesroman = BaseFont.CreateFont(BaseFont.HELVETICA, "winansi", true);
+            BaseFont helvetica = null;
+            helvetica = BaseFont.CreateFont(BaseFont.HELVETICA, "winansi", true);
 
             // The template is sized to the widget rectangle, and only its copy carries the font
             // and colour as the default appearance.
@@ -927,7 +927,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 Style.FontSize = 300;
             }
 
-            tpout.SetFontAndSize(timesroman, Style.FontSize);
+            tpout.SetFontAndSize(helvetica, Style.FontSize);
             tpout.SetColorFill(new BaseColor(Style.FontColor));
 
             annot.DefaultAppearanceString = tpout;

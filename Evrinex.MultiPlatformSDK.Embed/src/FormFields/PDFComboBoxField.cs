@@ -551,8 +551,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             kids.Add(annot.IndirectReference);
                             // The new widget takes its parent reference from the first existing
                             // kid, which joins it to that field.
-                            PdfDictionary child_null_CloneP = kids.GetAsDict(0);
-                            annot.Put(PdfName.PARENT, child_null_CloneP.Get(PdfName.PARENT));
+                            PdfDictionary firstKid = kids.GetAsDict(0);
+                            annot.Put(PdfName.PARENT, firstKid.Get(PdfName.PARENT));
                         }
 
                         //adding aDobe clone

@@ -544,9 +544,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             kidsArrayExist.Add(annot.IndirectReference);
                             // The parent of the new widget is taken from the first existing kid.
                             // This assumes kid 0 resolves to a dictionary and has a /Parent entry.
-                            PdfDictionary dic1 = kidsArrayExist.GetAsDict(0);
+                            PdfDictionary firstKid = kidsArrayExist.GetAsDict(0);
 
-                            annot.Put(PdfName.PARENT, dic1.Get(PdfName.PARENT));
+                            annot.Put(PdfName.PARENT, firstKid.Get(PdfName.PARENT));
 
 
                         }

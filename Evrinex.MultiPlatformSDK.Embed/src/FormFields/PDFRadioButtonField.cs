@@ -951,7 +951,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             string state = null;
                             PdfDictionary tmpbutton = null;
                             PdfObject checkbtnvalue = null;
-                            PdfArray kj = new PdfArray();
+                            PdfArray stateNames = new PdfArray();
 
                             PdfDictionary tmpKidDict = null,
                                 tmpButtonState = null;
@@ -962,8 +962,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             if (kidsArray != null)
                             {
-                                // kj collects every kid's non-Off state names in kid order. It
-                                // becomes /Opt if renumbering is needed.
+                                // stateNames collects every kid's non-Off state names in kid
+                                // order. It becomes /Opt if renumbering is needed.
                                 for (int i = 0; i < kidsArray.Size; i++)
                                 {
                                     tmpKidDict = kidsArray.GetAsDict(i);
@@ -976,7 +976,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                             {
                                                 if (key.ToString() != "/Off")
                                                 {
-                                                    kj.Add(new PdfString((key.ToString().Substring(key.ToString().IndexOf("/") + 1)), PdfObject.TEXT_UNICODE));
+                                                    stateNames.Add(new PdfString((key.ToString().Substring(key.ToString().IndexOf("/") + 1)), PdfObject.TEXT_UNICODE));
                                                 }
                                             }
                                         }
@@ -989,7 +989,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 {
                                     if (str.ToString() != "/Off")
                                     {
-                                        kj.Add(new PdfString(str.ToString(), PdfObject.TEXT_UNICODE));
+                                        stateNames.Add(new PdfString(str.ToString(), PdfObject.TEXT_UNICODE));
                                     }
                                 }
                             }
@@ -1005,25 +1005,25 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 // first kid's value.
                                 if (k == null)
                                 {
-                                    PdfString temps = null;
-                                    for (int i = 0; i < kj.Count(); i++)
+                                    PdfString firstState = null;
+                                    for (int i = 0; i < stateNames.Count(); i++)
                                     {
-                                        if (temps == null)
+                                        if (firstState == null)
                                         {
-                                            temps = (PdfString)kj[0];
+                                            firstState = (PdfString)stateNames[0];
                                         }
 
-                                        PdfString tmps = (PdfString)kj[i];
+                                        PdfString kidState = (PdfString)stateNames[i];
                                         if (i > 0)
                                         {
-                                            if (temps.ToUnicodeString().Equals(tmps.ToUnicodeString()) || tmps.ToUnicodeString().Equals(ExportValue))
+                                            if (firstState.ToUnicodeString().Equals(kidState.ToUnicodeString()) || kidState.ToUnicodeString().Equals(ExportValue))
                                             {
                                                 addFlag = true;
                                             }
                                         }
                                         else
                                         {
-                                            if (temps.ToUnicodeString().Equals(ExportValue))
+                                            if (firstState.ToUnicodeString().Equals(ExportValue))
                                             {
                                                 addFlag = true;
                                             }
@@ -1072,7 +1072,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                         currentKids = mergedParent.GetAsArray(PdfName.OPT);
                                         if (currentKids == null)
                                         {
-                                            mergedParent.Put(PdfName.OPT, kj);
+                                            mergedParent.Put(PdfName.OPT, stateNames);
                                         }
 
                                         currentKids = mergedParent.GetAsArray(PdfName.OPT);
@@ -1798,15 +1798,15 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 // measured from the top of the page, as Add takes them, in points
                                 // truncated to int. If several kids share the same corner, the last
                                 // match is chosen.
-                                int StartX = (int)this.Metadata.StartingX;
-                                int Starty = (int)this.Metadata.StartingY;
+                                int startX = (int)this.Metadata.StartingX;
+                                int startY = (int)this.Metadata.StartingY;
 
                                 int xlocation = 0, ylocation = 0;
                                 PdfArray kids = merged.GetAsArray(PdfName.KIDS);
                                 if (kids != null)
                                 {
-                                    bool isFlagTrue = false;
-                                    int countin = 0;
+                                    bool matchFound = false;
+                                    int matchIndex = 0;
 
                                     for (int i = 0; i < kids.Size; ++i)
                                     {
@@ -1815,16 +1815,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                         xlocation = new PdfNumber(Convert.ToString(resources[0])).IntValue;
                                         ylocation = (int)(reader.GetPageSizeWithRotation(item.GetPage(i)).Height - new PdfNumber(Convert.ToString(resources[3])).FloatValue);
-                                        if (Starty == ylocation && StartX == xlocation)
+                                        if (startY == ylocation && startX == xlocation)
                                         {
-                                            countin = i;
-                                            isFlagTrue = true;
+                                            matchIndex = i;
+                                            matchFound = true;
                                         }
                                     }
 
-                                    if (isFlagTrue)
+                                    if (matchFound)
                                     {
-                                        form.SetField(this.Metadata.FieldName, countin.ToString());
+                                        form.SetField(this.Metadata.FieldName, matchIndex.ToString());
                                     }
                                     else
                                     {

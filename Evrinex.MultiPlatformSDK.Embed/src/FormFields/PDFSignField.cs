@@ -398,7 +398,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         PdfString str = widget.GetAsString(PdfName.DA);
                         if (str != null)
                         {
-                            string NTAP = str.ToString();
+                            string defaultAppearance = str.ToString();
                             float X=0;
                             string[] charray;
                             char[] delimiter = new char[1];
@@ -407,7 +407,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // 0 1 rg" gives [/Helv, 0, Tf, 0, 0, 1, rg]. Tokens 0 to 2 are the
                             // font resource, size and operator. Tokens 3 to 5 are the fill colour
                             // components.
-                            charray = NTAP.Split(delimiter);
+                            charray = defaultAppearance.Split(delimiter);
 
                             int len=charray.Count();
                           
@@ -425,14 +425,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             if (len > 5)
                             {
 
-                                bool flag1 = float.TryParse(charray[3], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
-                                bool flag2 = float.TryParse(charray[4], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
-                                bool flag3 = float.TryParse(charray[5], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
-                                if (flag1 == true)
+                                bool redParsed = float.TryParse(charray[3], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
+                                bool greenParsed = float.TryParse(charray[4], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
+                                bool blueParsed = float.TryParse(charray[5], NumberStyles.Float, CultureInfo.InvariantCulture, out X);
+                                if (redParsed == true)
                                 {
-                                    if (flag2 == true)
+                                    if (greenParsed == true)
                                     {
-                                        if (flag3 == true)
+                                        if (blueParsed == true)
                                         {
                                             int R = Convert.ToInt32(float.Parse(charray[3], CultureInfo.InvariantCulture) * 255);
                                             int G = Convert.ToInt32(float.Parse(charray[4], CultureInfo.InvariantCulture) * 255);
@@ -780,18 +780,18 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                // A name not yet used by any field is reported as Blank and is treated as a
+                // A name not yet used by any field is reported as None and is treated as a
                 // signature name so it passes this check. A name already used by another field
                 // type is rejected. A name already used by a signature field is rejected just
                 // below by FieldExists.
-                FieldTypesEx fieldTypeExEx = _pdfDocument.GetFieldType(Metadata.FieldName);
+                FieldTypesEx fieldType = _pdfDocument.GetFieldType(Metadata.FieldName);
 
-                if (fieldTypeExEx == FieldTypesEx.None)
+                if (fieldType == FieldTypesEx.None)
                 {
-                    fieldTypeExEx = FieldTypesEx.Signature;
+                    fieldType = FieldTypesEx.Signature;
                 }
 
-                if (fieldTypeExEx != FieldTypesEx.Signature)
+                if (fieldType != FieldTypesEx.Signature)
                 {
                     _errorMessage = ERROR_MSG_BAD_FIELD_NAME_ADD_FIELD_TYPE;
                     return false;

@@ -259,14 +259,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                     return null;
                 }
 
-                AcroFields msFields = _pdfReader.AcroFields;
-                PdfPKCS7 pkcs7 = msFields.VerifySignature(fieldName);
+                AcroFields acroFields = _pdfReader.AcroFields;
+                PdfPKCS7 pkcs7 = acroFields.VerifySignature(fieldName);
                 // A failed cryptographic check returns details with SignatureInvalid; it does not
                 // return null.
                 bool pass = pkcs7.Verify();
 
-                int revisionNumber = msFields.GetRevision(fieldName);
-                int totalRevisions = msFields.TotalRevisions;
+                int revisionNumber = acroFields.GetRevision(fieldName);
+                int totalRevisions = acroFields.TotalRevisions;
                 SignatureVerificationDetails details = new SignatureVerificationDetails();
                 if (!pass)
                 {
@@ -379,8 +379,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                     return null;
                 }
 
-                AcroFields msFields = _pdfReader.AcroFields;
-                PdfPKCS7 pkcs7 = msFields.VerifySignature(fieldName);
+                AcroFields acroFields = _pdfReader.AcroFields;
+                PdfPKCS7 pkcs7 = acroFields.VerifySignature(fieldName);
                 DateTime signingDate = pkcs7.SignDate;
                 BcX509Certificate[] certificates = pkcs7.Certificates;
                 // A null CRL list is passed, so revocation is not consulted here. The signing date
@@ -455,10 +455,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                     return null;
                 }
 
-                AcroFields msFields = _pdfReader.AcroFields;
+                AcroFields acroFields = _pdfReader.AcroFields;
                 // Field presence was checked above, so the signature dictionary is expected to be
                 // non-null here.
-                PdfDictionary sigDictionary = msFields.GetSignatureDictionary(fieldName);
+                PdfDictionary sigDictionary = acroFields.GetSignatureDictionary(fieldName);
                 SignatureInfo sigInfo = GetDetailsFromSignature(sigDictionary);
                 return sigInfo;
             }
@@ -515,8 +515,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                     return null;
                 }
 
-                AcroFields msFields = _pdfReader.AcroFields;
-                PdfDictionary sigDictionary = msFields.GetSignatureDictionary(fieldName);
+                AcroFields acroFields = _pdfReader.AcroFields;
+                PdfDictionary sigDictionary = acroFields.GetSignatureDictionary(fieldName);
                 // The raw bytes of /Contents hold the CMS blob. It is parsed as
                 // adbe.pkcs7.detached no matter what SubFilter the signature declares.
                 PdfString sigContents = (PdfString)sigDictionary.Get(PdfName.CONTENTS);
@@ -588,8 +588,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                     return null;
                 }
 
-                AcroFields msFields = _pdfReader.AcroFields;
-                PdfDictionary sigDictionary = msFields.GetSignatureDictionary(fieldName);
+                AcroFields acroFields = _pdfReader.AcroFields;
+                PdfDictionary sigDictionary = acroFields.GetSignatureDictionary(fieldName);
                 // The name is used as a PDF name key inside the signature dictionary. A missing
                 // entry, or an entry that is not a dictionary, yields null.
                 PdfDictionary customDictionary = sigDictionary.GetAsDict(new PdfName(dictionaryName));
@@ -731,8 +731,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                     return null;
                 }
 
-                AcroFields msFields = _pdfReader.AcroFields;
-                PdfDictionary sigDictionary = msFields.GetSignatureDictionary(fieldName);
+                AcroFields acroFields = _pdfReader.AcroFields;
+                PdfDictionary sigDictionary = acroFields.GetSignatureDictionary(fieldName);
                 if (sigDictionary == null)
                 {
                     _errorMessage = ERROR_MSG_SIGNER_NAME_FIELD_NOT_FOUND;
