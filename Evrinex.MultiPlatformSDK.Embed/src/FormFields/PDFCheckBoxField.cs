@@ -126,8 +126,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 float ph = Metadata.Height;
                 float ux2 = px + pw;
                 float uy2 = py + ph;
-                float ph1 = 0;
-                float pw1 = 0;
+                float pageHeight = 0;
+                float pageWidth = 0;
                 byte[] docbytes = null;
 
                 MemoryStream ms = null;
@@ -214,8 +214,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     }
                     //getting the height and width of specified pdf page
                     Rectangle pageSize = pdfReader.GetPageSizeWithRotation(Metadata.PageNumber);
-                    ph1 = (pageSize.Top - pageSize.Bottom);
-                    pw1 = (pageSize.Right - pageSize.Left);
+                    pageHeight = (pageSize.Top - pageSize.Bottom);
+                    pageWidth = (pageSize.Right - pageSize.Left);
                     //checking if the location parameters and size parameters specified are valid or not
                     if (px < 0 || py < 0 || ph <= 0 || pw <= 0)
                     {
@@ -224,7 +224,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     }
                     // The box must fit wholly inside the rotated page size; touching the right or
                     // bottom edge exactly is allowed.
-                    if (px > pw1 || py > ph1 || (px + pw) > pw1 || (py + ph) > ph1)
+                    if (px > pageWidth || py > pageHeight || (px + pw) > pageWidth || (py + ph) > pageHeight)
                     {
                         _errorMessage = ERROR_MSG_BAD_PARAMS2;
                         return false;
@@ -239,7 +239,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         // Callers give a top-left origin with y growing downward, while PDF space
                         // has y growing upward, so y is flipped against the page height. Example:
                         // page height 792, y 100, height 20 gives a rectangle spanning 672 to 692.
-                        myrect = new iTextSharp.text.Rectangle(px, ph1 - py, ux2, ph1 - uy2);
+                        myrect = new iTextSharp.text.Rectangle(px, pageHeight - py, ux2, pageHeight - uy2);
                         af = pdfStamper.AcroFields;
                         item = af.GetFieldItem(Metadata.FieldName);
 

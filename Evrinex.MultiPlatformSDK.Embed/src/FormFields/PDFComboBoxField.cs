@@ -287,11 +287,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     // spans from 692 at the top to 672 at the bottom.
                     Rectangle rectangle = new Rectangle(x1, pageHeight - y1, x2, pageHeight - y2);
 
-                    AcroFields afl = pdfStamp.AcroFields;
+                    AcroFields acroFields = pdfStamp.AcroFields;
                     // A non-null item means the name already exists in the document. In that case
                     // the new widget is attached under that field instead of creating a separate
                     // field.
-                    iTextSharp.text.pdf.AcroFields.Item item1 = afl.GetFieldItem(Metadata.FieldName);                   
+                    iTextSharp.text.pdf.AcroFields.Item item1 = acroFields.GetFieldItem(Metadata.FieldName);                   
 
                     // Option 0 is passed as the initial selection. The default selection, if any,
                     // is written separately through DV and V.
@@ -357,10 +357,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         // A Parent entry means the found widget already sits under a separate
                         // field dictionary. That parent is updated in place: tooltip, flags,
                         // options and value.
-                        PdfDictionary merge1 = merged.GetAsDict(PdfName.PARENT);
-                        if (merge1 != null)
+                        PdfDictionary mergedParent = merged.GetAsDict(PdfName.PARENT);
+                        if (mergedParent != null)
                         {
-                            merge1.Put(PdfName.TU, new PdfString(Metadata.Tooltip, "UnicodeBig"));
+                            mergedParent.Put(PdfName.TU, new PdfString(Metadata.Tooltip, "UnicodeBig"));
                             int flags = 0;
                             if (Metadata.ReadOnly)
                             {
@@ -381,13 +381,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             {
                                 flags += 2;
                             }
-                            merge1.Put(PdfName.FF, new PdfNumber(flags));
-                            merge1.Put(PdfName.OPT, opt);
+                            mergedParent.Put(PdfName.FF, new PdfNumber(flags));
+                            mergedParent.Put(PdfName.OPT, opt);
 
                             if (!string.IsNullOrEmpty(_defaultSelection))
                             {
-                                merge1.Put(PdfName.DV, new PdfString(_defaultSelection, "UnicodeBig"));
-                                merge1.Put(PdfName.V, new PdfString(_defaultSelection, "UnicodeBig"));
+                                mergedParent.Put(PdfName.DV, new PdfString(_defaultSelection, "UnicodeBig"));
+                                mergedParent.Put(PdfName.V, new PdfString(_defaultSelection, "UnicodeBig"));
                             }
                         }
                         else
@@ -760,8 +760,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
 
 
-                AcroFields afl = reader.AcroFields;
-                iTextSharp.text.pdf.AcroFields.Item formFielditem = afl.GetFieldItem(Metadata.FieldName);
+                AcroFields acroFields = reader.AcroFields;
+                iTextSharp.text.pdf.AcroFields.Item formFielditem = acroFields.GetFieldItem(Metadata.FieldName);
                 PdfDictionary merged = formFielditem.GetMerged(0);
                 PdfNumber ff = merged.GetAsNumber(PdfName.FF);
                 // Both the Combo and Edit bits must be set. A field with only the Edit bit does
@@ -887,8 +887,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return null;
                 }
 
-                AcroFields afl = reader.AcroFields;
-                iTextSharp.text.pdf.AcroFields.Item formFielditem = afl.GetFieldItem(Metadata.FieldName);
+                AcroFields acroFields = reader.AcroFields;
+                iTextSharp.text.pdf.AcroFields.Item formFielditem = acroFields.GetFieldItem(Metadata.FieldName);
                 PdfDictionary merged = formFielditem.GetMerged(0);
                 PdfNumber ff = merged.GetAsNumber(PdfName.FF);
                 if (ff != null && (ff.IntValue & 393216) == 393216)

@@ -614,10 +614,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         }
                         else
                         {
-                            PdfDictionary lock1 = widget.GetAsDict(PdfName.LOCK);
-                            if (lock1 != null)
+                            PdfDictionary lockDict = widget.GetAsDict(PdfName.LOCK);
+                            if (lockDict != null)
                             {
-                                PdfName action = lock1.Get(PdfName.ACTION) as PdfName;
+                                PdfName action = lockDict.Get(PdfName.ACTION) as PdfName;
                                 if (action != null)
                                 {
                                     if (action.ToString() == "/All")
@@ -628,7 +628,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     if (action.ToString() == "/Include")
                                     {
                                         this._readOnlyFormField.FieldListType = FieldListTypes.Include;
-                                        PdfArray list = lock1.Get(PdfName.FIELDS) as PdfArray;
+                                        PdfArray list = lockDict.Get(PdfName.FIELDS) as PdfArray;
                                         if (list != null)
                                         {
                                             for (int index = 0; index < list.Size; index++)
@@ -645,7 +645,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     if (action.ToString() == "/Exclude")
                                     {
                                         this._readOnlyFormField.FieldListType = FieldListTypes.Exclude;
-                                        PdfArray list = lock1.Get(PdfName.FIELDS) as PdfArray;
+                                        PdfArray list = lockDict.Get(PdfName.FIELDS) as PdfArray;
                                         if (list != null)
                                         {
                                             for (int index = 0; index < list.Size; index++)
