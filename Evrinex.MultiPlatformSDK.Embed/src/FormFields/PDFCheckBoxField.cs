@@ -445,11 +445,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 fflags = 0;
                                 if (Metadata.ReadOnly)
                                 {
-                                    fflags += 1;
+                                    fflags += PdfFormField.FF_READ_ONLY;
                                 }
                                 if (Metadata.Required)
                                 {
-                                    fflags += 2;
+                                    fflags += PdfFormField.FF_REQUIRED;
                                 }
                                 parentDict.Put(PdfName.FF, new PdfNumber(fflags));
 
@@ -517,11 +517,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                 if (Metadata.ReadOnly)
                                 {
-                                    fflags1 += 1;
+                                    fflags1 += PdfFormField.FF_READ_ONLY;
                                 }
                                 if (Metadata.Required)
                                 {
-                                    fflags1 += 2;
+                                    fflags1 += PdfFormField.FF_REQUIRED;
                                 }
                                 widget2.Put(PdfName.FF, new PdfNumber(fflags1));
                                 widget2.Put(PdfName.FT, ftValue);
@@ -939,7 +939,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             {
                 // Annotation flag 128 is Locked, which stops the widget being moved or deleted in
                 // viewers.
-                fflags = 128;
+                fflags = PdfAnnotation.FLAGS_LOCKED;
             }
             //setting visibility parameter
             switch (Metadata.Visibility)

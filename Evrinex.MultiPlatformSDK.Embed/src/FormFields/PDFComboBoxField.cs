@@ -312,11 +312,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         {
                             // Field flag bit 1 is ReadOnly and bit 2 is Required in the PDF
                             // field-flag layout.
-                            field.SetFieldFlags(1);
+                            field.SetFieldFlags(PdfFormField.FF_READ_ONLY);
                         }
                         if (Metadata.Required)
                         {
-                            field.SetFieldFlags(2);
+                            field.SetFieldFlags(PdfFormField.FF_REQUIRED);
 
                         }
                         if (!string.IsNullOrEmpty(_defaultSelection))
@@ -364,22 +364,22 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             int flags = 0;
                             if (Metadata.ReadOnly)
                             {
-                                flags += 1;
+                                flags += PdfFormField.FF_READ_ONLY;
                             }
                             // Combo is bit 18 (131072) and Edit is bit 19 (262144). 393216 sets
                             // both. ReadOnly (1) and Required (2) are added on top, so every flag
                             // value here is a sum of distinct bits.
                             if (_editable)
                             {
-                                flags += 393216;
+                                flags += PdfFormField.FF_COMBO + PdfFormField.FF_EDIT;
                             }
                             else
                             {
-                                flags += 131072;
+                                flags += PdfFormField.FF_COMBO;
                             }
                             if (Metadata.Required)
                             {
-                                flags += 2;
+                                flags += PdfFormField.FF_REQUIRED;
                             }
                             mergedParent.Put(PdfName.FF, new PdfNumber(flags));
                             mergedParent.Put(PdfName.OPT, opt);
@@ -402,17 +402,17 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             field.Put(PdfName.T, new PdfString(Metadata.FieldName, "UnicodeBig"));
 
                             int flags = 0;
-                            flags += 131072;
+                            flags += PdfFormField.FF_COMBO;
                             if (Metadata.ReadOnly)
                             {
-                                flags += 1;
+                                flags += PdfFormField.FF_READ_ONLY;
                             }
                             if (Metadata.Required)
                             {
-                                flags += 2;
+                                flags += PdfFormField.FF_REQUIRED;
                             }
                             if (_editable)
-                                flags += 262144;
+                                flags += PdfFormField.FF_EDIT;
                             field.Put(PdfName.FF, new PdfNumber(flags));
 
                             PdfArray indices = new PdfArray();
@@ -766,7 +766,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 PdfNumber ff = merged.GetAsNumber(PdfName.FF);
                 // Both the Combo and Edit bits must be set. A field with only the Edit bit does
                 // not count as editable here.
-                if (ff != null && (ff.IntValue & 393216) == 393216)
+                if (ff != null && (ff.IntValue & (PdfFormField.FF_COMBO | PdfFormField.FF_EDIT)) == (PdfFormField.FF_COMBO | PdfFormField.FF_EDIT))
                     _editable = true;
 
                 MemoryStream outputStream = new MemoryStream();
@@ -822,7 +822,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     {
                         // "setfflags" adds flag bit 1 (ReadOnly) to the field, which locks it
                         // after this selection.
-                        pdfStamp.AcroFields.SetFieldProperty(Metadata.FieldName, "setfflags", (Int32)1, null);
+                        pdfStamp.AcroFields.SetFieldProperty(Metadata.FieldName, "setfflags", PdfFormField.FF_READ_ONLY, null);
                     }
 
                     pdfStamp.Close();
@@ -891,7 +891,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 iTextSharp.text.pdf.AcroFields.Item formFielditem = acroFields.GetFieldItem(Metadata.FieldName);
                 PdfDictionary merged = formFielditem.GetMerged(0);
                 PdfNumber ff = merged.GetAsNumber(PdfName.FF);
-                if (ff != null && (ff.IntValue & 393216) == 393216)
+                if (ff != null && (ff.IntValue & (PdfFormField.FF_COMBO | PdfFormField.FF_EDIT)) == (PdfFormField.FF_COMBO | PdfFormField.FF_EDIT))
                     _editable = true;
                 string[] listDispayValues = reader.AcroFields.GetListOptionDisplay(Metadata.FieldName);
                 string[] listExportValues = reader.AcroFields.GetListOptionExport(Metadata.FieldName);
@@ -1066,7 +1066,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             
             int flag = 0;
             if (Metadata.Locked) // 7th bit represents locked option in flags. So added 128
-                flag = flag + 128;
+                flag = flag + PdfAnnotation.FLAGS_LOCKED;
 
             switch (Metadata.Visibility)
             {

@@ -182,7 +182,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 if (ff != null)
                 {
-                    if ((ff.IntValue & 1) == 1)
+                    if ((ff.IntValue & PdfFormField.FF_READ_ONLY) == PdfFormField.FF_READ_ONLY)
                     {
                         return true;
                     }

@@ -358,7 +358,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             int iFieldFlag = 0;
                             if (Metadata.ReadOnly)
                             {
-                                iFieldFlag += 1;
+                                iFieldFlag += PdfFormField.FF_READ_ONLY;
                             }
                             if (this._allowMultipleSelection)
                             {
@@ -1127,7 +1127,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             // The value 128 is annotation flag bit 8, which marks the widget as locked against
             // moving or deleting.
             if (Metadata.Locked)
-                iLocked = 128;
+                iLocked = PdfAnnotation.FLAGS_LOCKED;
 
             switch (Metadata.Visibility)
             {

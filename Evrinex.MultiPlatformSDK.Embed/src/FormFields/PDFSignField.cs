@@ -289,12 +289,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // This is the Ff field flags entry. Bit value 1 is ReadOnly and bit
                             // value 2 is Required. Flags that are absent leave the Metadata values
                             // untouched.
-                            if ((proFlag.IntValue & 1) == 1)
+                            if ((proFlag.IntValue & PdfFormField.FF_READ_ONLY) == PdfFormField.FF_READ_ONLY)
                             {
                                 Metadata.ReadOnly = true;
                             }
 
-                            if ((proFlag.IntValue & 2) == 2)
+                            if ((proFlag.IntValue & PdfFormField.FF_REQUIRED) == PdfFormField.FF_REQUIRED)
                             {
                                 Metadata.Required = true;
                             }
@@ -307,7 +307,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         if (anoFlag != null)
                         {
                             // This is the F annotation flags entry. Bit value 128 is Locked.
-                            if ((anoFlag.IntValue & 128) == 128)
+                            if ((anoFlag.IntValue & PdfAnnotation.FLAGS_LOCKED) == PdfAnnotation.FLAGS_LOCKED)
                             {
                                 Metadata.Locked = true;
                             }
@@ -315,15 +315,15 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // 4 (Print) gives Visible, F = 6 (Print + Hidden) gives Hidden, and F
                             // = 36 (Print + NoView) gives HiddenPrintEnabled. An F value without
                             // the Print bit leaves Visibility unchanged.
-                            if ((anoFlag.IntValue & 4) == 4)
+                            if ((anoFlag.IntValue & PdfAnnotation.FLAGS_PRINT) == PdfAnnotation.FLAGS_PRINT)
                             {
                                 Metadata.Visibility = VisibilityOptions.Visible;
                             }
-                            if ((anoFlag.IntValue & 6) == 6)
+                            if ((anoFlag.IntValue & (PdfAnnotation.FLAGS_PRINT | PdfAnnotation.FLAGS_HIDDEN)) == (PdfAnnotation.FLAGS_PRINT | PdfAnnotation.FLAGS_HIDDEN))
                             {
                                 Metadata.Visibility = VisibilityOptions.Hidden;
                             }
-                            if ((anoFlag.IntValue & 36) == 36)
+                            if ((anoFlag.IntValue & (PdfAnnotation.FLAGS_PRINT | PdfAnnotation.FLAGS_NOVIEW)) == (PdfAnnotation.FLAGS_PRINT | PdfAnnotation.FLAGS_NOVIEW))
                             {
                                 Metadata.Visibility = VisibilityOptions.HiddenPrintEnabled;
                             }                           

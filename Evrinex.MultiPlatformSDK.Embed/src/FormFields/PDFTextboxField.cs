@@ -360,14 +360,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         // 8388608 DoNotScroll and 16777216 Comb. Each bit is added at most once,
                         // so the sum works the same as a bitwise OR. Example: a read-only,
                         // required field that does not scroll gets 8388608 + 1 + 2 = 8388611.
-                        if (!_scrollText) { fieldProperiesVal += 8388608; }
-                        if (Metadata.ReadOnly) { fieldProperiesVal += 1; }
-                        if (Metadata.Required) { fieldProperiesVal += 2; }
-                        if (_multiline) { fieldProperiesVal += 4096; }
+                        if (!_scrollText) { fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_DONOTSCROLL; }
+                        if (Metadata.ReadOnly) { fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_READ_ONLY; }
+                        if (Metadata.Required) { fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_REQUIRED; }
+                        if (_multiline) { fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_MULTILINE; }
                         // Password is set only on single-line fields and always comes with
                         // DoNotSpellCheck, so that any typed characters are not sent to a spell
                         // checker.
-                        if (_passwordField && !_multiline) { fieldProperiesVal += 8192 + 4194304; }
+                        if (_passwordField && !_multiline) { fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_PASSWORD + iTextSharp.text.pdf.PdfFormField.FF_DONOTSPELLCHECK; }
                         // Comb is set only when the field is single line, does not scroll, has a
                         // comb count from 1 to 999 and has no character limit. A comb field splits
                         // its width into MaxLen equal cells, so MaxLen is replaced here by the
@@ -375,7 +375,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         if (!_multiline && !_scrollText && _combCharacters > 0 &&
                             _combCharacters <= 999 && _characterLimit == 0)
                         {
-                            fieldProperiesVal += 16777216 + 4194304;
+                            fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_COMB + iTextSharp.text.pdf.PdfFormField.FF_DONOTSPELLCHECK;
                             field.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
                         }
 
@@ -424,25 +424,25 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                         if (d != null)
                         {
-                            if (!_scrollText) { properties += 8388608; }
+                            if (!_scrollText) { properties += iTextSharp.text.pdf.PdfFormField.FF_DONOTSCROLL; }
                             if (!_multiline && !_scrollText && _combCharacters > 0 && _combCharacters <= 999 && _characterLimit == 0)
                             {
-                                properties += 16777216;
+                                properties += iTextSharp.text.pdf.PdfFormField.FF_COMB;
                             }
                             if (_multiline)
                             {
-                                if (Metadata.ReadOnly) { properties += 1; }
-                                if (Metadata.Required) {properties += 2; }
-                                properties += 4096;
+                                if (Metadata.ReadOnly) { properties += iTextSharp.text.pdf.PdfFormField.FF_READ_ONLY; }
+                                if (Metadata.Required) {properties += iTextSharp.text.pdf.PdfFormField.FF_REQUIRED; }
+                                properties += iTextSharp.text.pdf.PdfFormField.FF_MULTILINE;
                             }
                             else
                             {
                                 // With single line on, each of ReadOnly and Required adds only its
                                 // own bit.
-                                if (Metadata.ReadOnly && Metadata.Required) { properties = properties + 1 + 2; }
-                                else if (Metadata.ReadOnly) { properties += 1; }
-                                else if (Metadata.Required) { properties += 2; }
-                                if (_passwordField) { properties = properties + 8192 + 4194304; }
+                                if (Metadata.ReadOnly && Metadata.Required) { properties = properties + iTextSharp.text.pdf.PdfFormField.FF_READ_ONLY + iTextSharp.text.pdf.PdfFormField.FF_REQUIRED; }
+                                else if (Metadata.ReadOnly) { properties += iTextSharp.text.pdf.PdfFormField.FF_READ_ONLY; }
+                                else if (Metadata.Required) { properties += iTextSharp.text.pdf.PdfFormField.FF_REQUIRED; }
+                                if (_passwordField) { properties = properties + iTextSharp.text.pdf.PdfFormField.FF_PASSWORD + iTextSharp.text.pdf.PdfFormField.FF_DONOTSPELLCHECK; }
                             }
 
                             iTextSharp.text.pdf.PdfNumber fMaxLengthCheck = fieldValue.GetAsNumber(iTextSharp.text.pdf.PdfName.MAXLEN);
@@ -481,7 +481,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                 // The Comb bit joins the flags built above, so ReadOnly, Required,
                                 // Password and DoNotScroll are kept in this branch too.
-                                properties |= 16777216;
+                                properties |= iTextSharp.text.pdf.PdfFormField.FF_COMB;
                                 d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
                             }
 
@@ -496,7 +496,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 }
                                 else if (_combCharacters > 0)
                                 {
-                                    properties = 16777216;
+                                    properties = iTextSharp.text.pdf.PdfFormField.FF_COMB;
                                     d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
                                 }
                                 else
@@ -576,42 +576,41 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             // Ff is reset to 0 before the flags are set one by one, so no flags
                             // from an earlier value remain. SetFieldFlags ORs each bit in, and
-                            // fieldProperiesVal keeps the same total for the appearance. 4202496
-                            // is 8192 + 4194304, and 20971520 is 16777216 + 4194304.
+                            // fieldProperiesVal keeps the same total for the appearance.
                             field.Put(iTextSharp.text.pdf.PdfName.FF, new iTextSharp.text.pdf.PdfNumber(0));
                             field.Put(iTextSharp.text.pdf.PdfName.T, new iTextSharp.text.pdf.PdfString(Metadata.FieldName, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
 
                             if (!_scrollText)
                             {
-                                field.SetFieldFlags(8388608);
-                                fieldProperiesVal += 8388608;
+                                field.SetFieldFlags(iTextSharp.text.pdf.PdfFormField.FF_DONOTSCROLL);
+                                fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_DONOTSCROLL;
                             }
                             if (Metadata.ReadOnly)
                             {
-                                field.SetFieldFlags(1);
-                                fieldProperiesVal += 1;
+                                field.SetFieldFlags(iTextSharp.text.pdf.PdfFormField.FF_READ_ONLY);
+                                fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_READ_ONLY;
                             }
                             if (Metadata.Required)
                             {
-                                field.SetFieldFlags(2);
-                                fieldProperiesVal += 2;
+                                field.SetFieldFlags(iTextSharp.text.pdf.PdfFormField.FF_REQUIRED);
+                                fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_REQUIRED;
                             }
                             if (_multiline)
                             {
-                                field.SetFieldFlags(4096);
-                                fieldProperiesVal += 4096;
+                                field.SetFieldFlags(iTextSharp.text.pdf.PdfFormField.FF_MULTILINE);
+                                fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_MULTILINE;
                             }
                             if (_passwordField && !_multiline)
                             {
-                                field.SetFieldFlags(4202496);
-                                fieldProperiesVal += 8192 + 4194304;
+                                field.SetFieldFlags(iTextSharp.text.pdf.PdfFormField.FF_PASSWORD + iTextSharp.text.pdf.PdfFormField.FF_DONOTSPELLCHECK);
+                                fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_PASSWORD + iTextSharp.text.pdf.PdfFormField.FF_DONOTSPELLCHECK;
                             }
 
                             if (!_multiline && !_scrollText && _combCharacters > 0 && _combCharacters <= 999 && _characterLimit == 0)
                             {
-                                field.SetFieldFlags(20971520);
+                                field.SetFieldFlags(iTextSharp.text.pdf.PdfFormField.FF_COMB + iTextSharp.text.pdf.PdfFormField.FF_DONOTSPELLCHECK);
                                 field.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
-                                fieldProperiesVal += 16777216 + 4194304;
+                                fieldProperiesVal += iTextSharp.text.pdf.PdfFormField.FF_COMB + iTextSharp.text.pdf.PdfFormField.FF_DONOTSPELLCHECK;
                             }
 
                             string defaultValue = null;

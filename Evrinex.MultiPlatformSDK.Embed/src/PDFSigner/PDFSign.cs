@@ -769,7 +769,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 MemoryStream ms = new MemoryStream();
                 int read = 0;
                 byte[] buff = new byte[8192];
-                while ((read = data.Read(buff, 0, 8192)) > 0)
+                while ((read = data.Read(buff, 0, buff.Length)) > 0)
                 {
                     ms.Write(buff, 0, read);
                 }
@@ -1048,22 +1048,20 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                 {
                                     for (Int32 index = 0; index < signField.ReadOnlyFormFields.FieldList.Count; index++)
                                     {
-                                        // 1 = READ ONLY flag.
                                         // XFA field name are delimted by '.', step 3, select the last part.
                                         String[] names = signField.ReadOnlyFormFields.FieldList[index].Split(new char[] { '.' }, 3);
                                         // Split with a limit of 3 keeps everything after the
                                         // second dot as one piece. For example, "form1.page1.a.b"
                                         // gives "a.b". A name with fewer than two dots throws, and
                                         // the outer catch returns false.
-                                        pdfStamper.AcroFields.SetFieldProperty(names[2].ToString(), "setfflags", 1, null);
+                                        pdfStamper.AcroFields.SetFieldProperty(names[2].ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
                                     }
                                 }
                                 else
                                 {
                                     for (Int32 index = 0; index < signField.ReadOnlyFormFields.FieldList.Count; index++)
                                     {
-                                        // 1 = READ ONLY flag
-                                        pdfStamper.AcroFields.SetFieldProperty(signField.ReadOnlyFormFields.FieldList[index].ToString(), "setfflags", 1, null);
+                                        pdfStamper.AcroFields.SetFieldProperty(signField.ReadOnlyFormFields.FieldList[index].ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
                                     }
                                 }
                                 if (pdfStamper != null)
@@ -1137,8 +1135,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
 
                                         if (!exclude)
                                         {
-                                            // 1 = READ ONLY flag
-                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", 1, null);
+                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
                                         }
 
                                     }
@@ -1159,8 +1156,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
 
                                         if (!exclude)
                                         {
-                                            // 1 = READ ONLY flag
-                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", 1, null);
+                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
                                         }
                                     }
                                 }
@@ -1211,8 +1207,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                 }
                                 foreach (KeyValuePair<String, AcroFields.Item> pair in pdfReader.AcroFields.Fields)
                                 {
-                                    // 1 = READ ONLY flag
-                                    pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", 1, null);
+                                    pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
                                 }
                                 if (pdfStamper != null)
                                 {
@@ -1494,7 +1489,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 MemoryStream ms = new MemoryStream();
                 int read = 0;
                 byte[] buf = new byte[8192];
-                while ((read = data.Read(buf, 0, 8192)) > 0)
+                while ((read = data.Read(buf, 0, buf.Length)) > 0)
                 {
                     ms.Write(buf, 0, read);
                 }
