@@ -259,7 +259,6 @@ namespace pDoc_FormData_Tool
 						ShowMessage(MSG_BAD_DOC, false);
 						return;
 					}
-					_pdfPath = null;
                     _pdfPath = fileDialog.FileName;
 					OpenPDFFile(_pdfPath);
 				}
@@ -468,7 +467,6 @@ namespace pDoc_FormData_Tool
                 {
                     item.Remove();
                 }
-                fieldList = new List<string>();
 
                 // Loop through all form field types
                 fieldList = document.GetFieldList(FieldTypes.TextBox);
@@ -577,8 +575,7 @@ namespace pDoc_FormData_Tool
         {
             PDFRadioButtonField radioButton = new PDFRadioButtonField(_pdfDocument);
             radioButton.Metadata.FieldName = radioButtonName;
-            List<string> fieldOptValue = new List<string>();
-            fieldOptValue = radioButton.GetStates();
+            List<string> fieldOptValue = radioButton.GetStates();
             string fieldValue = radioButton.GetValue();
             UpdateFormFieldInfo(radioButtonName, "Radio Button", fieldValue, string.Join(", ", fieldOptValue.ToArray()));
 
@@ -588,8 +585,7 @@ namespace pDoc_FormData_Tool
         {
             PDFCheckBoxField checkBox = new PDFCheckBoxField(_pdfDocument);
             checkBox.Metadata.FieldName = checkBoxName;
-            List<string> fieldOptValue = new List<string>();
-            fieldOptValue = checkBox.GetStates();
+            List<string> fieldOptValue = checkBox.GetStates();
             string fieldValue = checkBox.GetValue();
             // An empty check box value is shown and saved as "Off", matching the note under the
             // list. Radio buttons get no such substitution.

@@ -26,7 +26,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
         /// <summary>
         /// font size
         /// </summary>
-        private ushort _fontSize = (ushort)12;
+        private ushort _fontSize = 12;
         /// <summary>
         /// font color
         /// </summary>

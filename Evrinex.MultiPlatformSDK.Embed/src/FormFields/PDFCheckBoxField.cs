@@ -185,16 +185,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         return false;
                     }
                     // checking if the specified page number is valid or not
-                    bool ispageavailable = false;
-                    ispageavailable = _pdfDocument.PageExists(Metadata.PageNumber);
+                    bool ispageavailable = _pdfDocument.PageExists(Metadata.PageNumber);
                     if (!ispageavailable)
                     {
                         _errorMessage = ERROR_MSG_BAD_PAGE_NUMBER;
                         return false;
                     }
                     // checking if the field name specified is already in use with a different field type
-                    FieldTypesEx fte = FieldTypesEx.None;
-                    fte = _pdfDocument.GetFieldType(Metadata.FieldName);
+                    FieldTypesEx fte = _pdfDocument.GetFieldType(Metadata.FieldName);
                     // A name not yet in use is treated as a checkbox so the clash test below
                     // passes and a new field is created.
                     if (fte == FieldTypesEx.None)
@@ -249,7 +247,6 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // instance and becomes the field's "on" state name.
                             _exportValue = "Yes";
                         }
-                        newfield = null;
                         newfield = new iTextSharp.text.pdf.RadioCheckField(pdfStamper.Writer, myrect, Metadata.FieldName, _exportValue);
 
                         pageRot = pdfReader.GetPageRotation(Metadata.PageNumber);
@@ -457,7 +454,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 pdfArray1.Add(widget1.IndirectReference);
                                 // The first kid's Parent entry is reused so the new widget joins
                                 // the same field node as the existing widgets.
-                                kidsDict = (PdfDictionary)pdfArray1.GetAsDict(0);
+                                kidsDict = pdfArray1.GetAsDict(0);
 
                                 widget1.Put(PdfName.PARENT, kidsDict.Get(PdfName.PARENT));
                                 pdfStamper.AddAnnotation(widget1, Metadata.PageNumber);
@@ -780,9 +777,6 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     _errorMessage = ERROR_MSG_BAD_FIELD_NAME_GET_STATES;
                     return null;
                 }
-                // The array is immediately replaced by the next call, so only the states that call
-                // returns are used.
-                avaliableStates = new string[pdfReader.AcroFields.GetAppearanceStates(Metadata.FieldName).Count()];
                 avaliableStates = pdfReader.AcroFields.GetAppearanceStates(Metadata.FieldName);
                 stateList = avaliableStates.ToList<string>();
                 // "Off" is removed so only the "on" export values are returned; a field with no
@@ -912,8 +906,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             }
 
             PdfContentByte cb = stamper.GetUnderContent(Metadata.PageNumber);
-            BaseFont helvetica = null;
-            helvetica = BaseFont.CreateFont(BaseFont.HELVETICA, "winansi", true);
+            BaseFont helvetica = BaseFont.CreateFont(BaseFont.HELVETICA, "winansi", true);
 
             // The template is sized to the widget rectangle, and only its copy carries the font
             // and colour as the default appearance.

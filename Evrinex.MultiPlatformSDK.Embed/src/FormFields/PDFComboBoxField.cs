@@ -194,19 +194,17 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                bool pageExists = false;
 
-                pageExists = _pdfDocument.PageExists(Metadata.PageNumber);
+                bool pageExists = _pdfDocument.PageExists(Metadata.PageNumber);
                 if (!pageExists)
                 {
                     _errorMessage = ERROR_MSG_BAD_PAGE_NUMBER;
                     return false;
                 }
 
-                FieldTypesEx fieldType = FieldTypesEx.None;
                 // A name that is not in the document yet counts as a combo box, so only a clash
                 // with a different field type is rejected.
-                fieldType = _pdfDocument.GetFieldType(Metadata.FieldName);
+                FieldTypesEx fieldType = _pdfDocument.GetFieldType(Metadata.FieldName);
                 if (fieldType == FieldTypesEx.None)
                     fieldType = FieldTypesEx.ComboBox;
 
@@ -280,8 +278,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 try
                 {
-                    PdfStamper pdfStamp = null;
-                    pdfStamp = new PdfStamper(reader, outputStream, '\0', false);
+                    PdfStamper pdfStamp = new PdfStamper(reader, outputStream, '\0', false);
 
                     // Flips the y axis. On a page 792 high, with y1 = 100 and height = 20, the box
                     // spans from 692 at the top to 672 at the bottom.

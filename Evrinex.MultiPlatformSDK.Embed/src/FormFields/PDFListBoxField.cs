@@ -175,9 +175,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                bool bIsPageExist = false;
 
-                bIsPageExist = this._pdfDocument.PageExists(Metadata.PageNumber);
+                bool bIsPageExist = this._pdfDocument.PageExists(Metadata.PageNumber);
 
                 if (!bIsPageExist)
                 {
@@ -185,10 +184,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                FieldTypesEx fieldTypeExistent = FieldTypesEx.None;
 
                 
-                fieldTypeExistent = this._pdfDocument.GetFieldType(Metadata.FieldName);
+                FieldTypesEx fieldTypeExistent = this._pdfDocument.GetFieldType(Metadata.FieldName);
                 
                 // When no field has this name, the call creates a new list field. When a list
                 // field already has this name, a widget is added to it. Any other field type with
@@ -841,9 +839,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                bool bIsReadOnly = false;
 
-                bIsReadOnly = IsReadOnly(this._pdfDocument);
+                bool bIsReadOnly = IsReadOnly(this._pdfDocument);
 
                 if (bIsReadOnly)
                 {
@@ -921,8 +918,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         if (listExportValue.Count == 0)
                         {
                             AcroFields.Item item = stamper.AcroFields.GetFieldItem(Metadata.FieldName);
-                            PdfDictionary dictVal = null;
-                            dictVal = item.GetValue(0);
+                            PdfDictionary dictVal = item.GetValue(0);
                             dictVal.Remove(PdfName.V);
                             dictVal.Remove(new PdfName("I"));
                         }
@@ -1058,29 +1054,29 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             {
                 case BorderStyles.Beveled:
                     originalField.BorderStyle = PdfBorderDictionary.STYLE_BEVELED;
-                    annot.BorderStyle = new PdfBorderDictionary((float)(int)Style.BorderWidth, PdfBorderDictionary.STYLE_BEVELED);
+                    annot.BorderStyle = new PdfBorderDictionary((int)Style.BorderWidth, PdfBorderDictionary.STYLE_BEVELED);
                     break;
 
                 case BorderStyles.Dashed:
                     originalField.BorderStyle = PdfBorderDictionary.STYLE_DASHED;
-                    annot.BorderStyle = new PdfBorderDictionary((float)(int)Style.BorderWidth, PdfBorderDictionary.STYLE_DASHED);
+                    annot.BorderStyle = new PdfBorderDictionary((int)Style.BorderWidth, PdfBorderDictionary.STYLE_DASHED);
                     break;
                 case BorderStyles.Inset:
                     originalField.BorderStyle = PdfBorderDictionary.STYLE_INSET;
-                    annot.BorderStyle = new PdfBorderDictionary((float)(int)Style.BorderWidth, PdfBorderDictionary.STYLE_INSET);
+                    annot.BorderStyle = new PdfBorderDictionary((int)Style.BorderWidth, PdfBorderDictionary.STYLE_INSET);
                     break;
 
                 case BorderStyles.Underlined:
                     originalField.BorderStyle = PdfBorderDictionary.STYLE_UNDERLINE;
-                    annot.BorderStyle = new PdfBorderDictionary((float)(int)Style.BorderWidth, PdfBorderDictionary.STYLE_UNDERLINE);
+                    annot.BorderStyle = new PdfBorderDictionary((int)Style.BorderWidth, PdfBorderDictionary.STYLE_UNDERLINE);
                     break;
 
                 default:
                     originalField.BorderStyle = PdfBorderDictionary.STYLE_SOLID;
-                    annot.BorderStyle = new PdfBorderDictionary((float)(int)Style.BorderWidth, PdfBorderDictionary.STYLE_SOLID);
+                    annot.BorderStyle = new PdfBorderDictionary((int)Style.BorderWidth, PdfBorderDictionary.STYLE_SOLID);
                     break;
             }
-            originalField.BorderWidth = (float)(int)Style.BorderWidth;
+            originalField.BorderWidth = (int)Style.BorderWidth;
 
             //Get the PdfContentByte object to add mouse over changes etc in this case font.
             PdfContentByte pdfcontent = stamper.GetUnderContent(Metadata.PageNumber);
@@ -1111,7 +1107,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             textAppearance.SetColorFill(new BaseColor(Style.FontColor));//System.Drawing.Color to Basecolor
 
             originalField.Font = basefont;
-            originalField.FontSize = (float)Style.FontSize;
+            originalField.FontSize = Style.FontSize;
             originalField.TextColor = new BaseColor(Style.FontColor); //System.Drawing.Color to Basecolor
 
             annot.DefaultAppearanceString = textAppearance;

@@ -237,7 +237,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
         /// </summary>
         private void SetFontSize(PdfStamper stamper, Rectangle rect, PdfFormField radioField)
         {
-            PdfContentByte cb = stamper.GetUnderContent((Int32)this.Metadata.PageNumber);
+            PdfContentByte cb = stamper.GetUnderContent(this.Metadata.PageNumber);
             PdfAppearance tp = cb.CreateAppearance(rect.Width, rect.Height);
             string parsedFontName = GetFontFaceName(this.Style.FontFace);
             BaseFont baseFont = FontFactory.GetFont(parsedFontName).BaseFont;
@@ -354,8 +354,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
 
                 //validate page number
-                bool pageExists = false;
-                pageExists = _pdfDocument.PageExists((int)this.Metadata.PageNumber);
+                bool pageExists = _pdfDocument.PageExists(this.Metadata.PageNumber);
                 if (!pageExists)
                 {
                     _errorMessage = ERROR_MSG_BAD_PAGE_NUMBER;
@@ -387,7 +386,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 // The rotation-aware page size is used so the bounds check works on the page as it
                 // is displayed. For example, a rotated A4 page is checked as 842 × 595.
-                Rectangle getPDFPageRotation = reader.GetPageSizeWithRotation((int)this.Metadata.PageNumber);
+                Rectangle getPDFPageRotation = reader.GetPageSizeWithRotation(this.Metadata.PageNumber);
                 pdfHeightWithOrientation = getPDFPageRotation.Top - getPDFPageRotation.Bottom;
                 pdfWidthWithOrientation = getPDFPageRotation.Right - getPDFPageRotation.Left;
 
@@ -816,8 +815,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 {
                                     if (_unison)
                                     {
-                                        PdfDictionary ky = null;
-                                        ky = radioGroupDictionary.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
+                                        PdfDictionary ky = radioGroupDictionary.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
                                         foreach (PdfName key in ky.Keys)
                                         {
                                             if (key.ToString() != "/Off")
@@ -904,11 +902,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // Both the new widget and the group are added to the page. The group
                             // is only a field, not a visible annotation, so its trailing entry in
                             // the page's /Annots is removed below.
-                            pdfStamper.AddAnnotation(radioField, (int)Metadata.PageNumber);
-                            pdfStamper.AddAnnotation(radioGroup, (int)Metadata.PageNumber);
+                            pdfStamper.AddAnnotation(radioField, Metadata.PageNumber);
+                            pdfStamper.AddAnnotation(radioGroup, Metadata.PageNumber);
 
                             // retrieve the annotations array of the page
-                            PdfDictionary catalog = reader.GetPageN((int)Metadata.PageNumber);
+                            PdfDictionary catalog = reader.GetPageN(Metadata.PageNumber);
                             PdfArray formFields = catalog.GetAsArray(PdfName.ANNOTS);
                             // Remove the last entry from the annotations array
                             formFields.Remove((formFields.Size - 1));
@@ -1446,7 +1444,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // AddAnnotation also appends the widget to AcroForm /Fields. Because
                             // it is now a kid of the parent, that top-level entry is removed
                             // again.
-                            pdfStamper.AddAnnotation(radioField, (int)Metadata.PageNumber);
+                            pdfStamper.AddAnnotation(radioField, Metadata.PageNumber);
                             PdfDictionary catalog = reader.Catalog;
                             PdfDictionary acro = (PdfDictionary)PdfReader.GetPdfObject(catalog.Get(PdfName.ACROFORM), catalog);
                             PdfArray arrFields = acro.GetAsArray(PdfName.FIELDS);
@@ -1473,7 +1471,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             group.Put(PdfName.DV, new PdfName(this.ExportValue));
                         }
 
-                        pdfStamper.AddAnnotation(group, (int)Metadata.PageNumber);
+                        pdfStamper.AddAnnotation(group, Metadata.PageNumber);
                     }
 
                     // The stamper must be closed before ToArray, or the output PDF is incomplete.

@@ -198,11 +198,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                 }
                 //----- Done: Get the PdfReader Object ---------
 
-                bool exists = false;
 
                 // This accepts signed and unsigned signature fields alike, so Load works on
                 // either.
-                exists = FieldExists(_pdfDocument, fieldName);
+                bool exists = FieldExists(_pdfDocument, fieldName);
 
                 if (!exists)
                 {
@@ -545,7 +544,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         // the Lock dictionary below.
                         if (_xfa.XfaPresent)
                         {
-                            IDictionary<String, XmlNode> fieldList = ((XfaForm.Xml2Som)_xfa.TemplateSom).Name2Node;
+                            IDictionary<String, XmlNode> fieldList = _xfa.TemplateSom.Name2Node;
                             string ReferenceNumber = string.Empty;
                             string lockActionType = string.Empty;
                             if (fieldList != null)
@@ -797,9 +796,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                bool exists = false;
 
-                exists = FieldExists(_pdfDocument, Metadata.FieldName);
+                bool exists = FieldExists(_pdfDocument, Metadata.FieldName);
 
                 if (exists)
                 {
@@ -807,9 +805,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                bool pageexists = false;
 
-                pageexists = this._pdfDocument.PageExists(Metadata.PageNumber);
+                bool pageexists = this._pdfDocument.PageExists(Metadata.PageNumber);
 
                 if (!pageexists)
                 {

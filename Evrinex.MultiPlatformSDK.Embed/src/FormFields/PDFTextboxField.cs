@@ -184,8 +184,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     return false;
                 }
 
-                bool pageExists = false;
-                pageExists = _pdfDocument.PageExists(Metadata.PageNumber);
+                bool pageExists = _pdfDocument.PageExists(Metadata.PageNumber);
                 if (!pageExists)
                 {
                     _errorMessage = ERROR_MSG_BAD_PAGE_NUMBER;

@@ -659,7 +659,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                 ct.Alignment = Element.ALIGN_TOP;
                                 //Fill the space above the text so that the text is placed at the bottom
                                 int height = iNoOfLines * (int)fFinalFontSize;
-                                int spaceLeftToTop = (int)System.Math.Floor((double)(iFieldHeight - height));
+                                int spaceLeftToTop = (int)System.Math.Floor(iFieldHeight - height);
                                 if (spaceLeftToTop > 0 )
                                 {
                                     Font tmp = new Font();
@@ -673,9 +673,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                 Font fnt = new Font();
                                 // The leading is one point below the computed size, matching the
                                 // ascent allowance subtracted at the end of GetAppearanceFontSize.
-                                fnt.Size = (float)fFinalFontSize - 1 ;
+                                fnt.Size = fFinalFontSize - 1 ;
                                 Paragraph para2 = new Paragraph(
-                                                    new Phrase((float)(fFinalFontSize - 1),
+                                                    new Phrase(fFinalFontSize - 1,
                                                                 l2Text.ToString(),
                                                                 fnt)
                                                   );
@@ -712,7 +712,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                 ct.SetSimpleColumn(rect);
                                 ct.Alignment = Element.ALIGN_TOP;                                
                                 Font fnt = new Font();
-                                fnt.Size = (float)fFinalFontSize;
+                                fnt.Size = fFinalFontSize;
                                 Paragraph para = new Paragraph(
                                                     new Phrase((float)(fFinalFontSize + 0.5), 
                                                                 l2Text.ToString(), 
@@ -1846,10 +1846,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
             {
                 foreach (PDFSignDictionary dic in _customDictionaries)
                 {
-                    dictionaryName = null;
                     dictionaryName = dic.Name;
 
-                    pdfDictionary = null;
                     pdfDictionary = dic.GetCustomDictionary();
                     if (pdfDictionary != null)
                     {
@@ -2263,11 +2261,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                     {
 
                         WriteDebugLog("In the while loop");
-                        int iNewLinePos = -1;
                         // Breaks at the last space only once per size (afterSpace), giving at most
                         // two lines. Text with no space moves whole to line 2 and must fit there
                         // alone.
-                        iNewLinePos = strLine1Temp.LastIndexOf(" ");
+                        int iNewLinePos = strLine1Temp.LastIndexOf(" ");
                         if (iNewLinePos == -1)
                         {
                             strLine2Temp = strLine1Temp;

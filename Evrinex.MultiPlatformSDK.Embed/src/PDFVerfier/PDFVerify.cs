@@ -641,7 +641,6 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                 string fieldToExtract = null;
                 foreach (KeyValuePair<string, AcroFields.Item> de in _acroFields.Fields)
                 {
-                    revision = 0;
                     revision = _acroFields.GetRevision(de.Key.ToString());
                     if (revision == revisionNo)
                     {
