@@ -1117,8 +1117,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
             //Set the visibility of the field so if the user does not want to see the field it just dissapears from all
             //views.
-            int iLocked;
-            iLocked = 0;
+            int iLocked = 0;
 
             // The value 128 is annotation flag bit 8, which marks the widget as locked against
             // moving or deleting.

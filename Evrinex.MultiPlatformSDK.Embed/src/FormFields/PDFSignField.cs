@@ -281,8 +281,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         Metadata.Tooltip = tooltip;
 
                         // For Field Flags Property
-                        PdfNumber proFlag;
-                        proFlag = widget.GetAsNumber(PdfName.FF);
+                        PdfNumber proFlag = widget.GetAsNumber(PdfName.FF);
                         if (proFlag != null)
                         {
                             // This is the Ff field flags entry. Bit value 1 is ReadOnly and bit
@@ -301,8 +300,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         }
 
                         // For Ananotation Flags Property
-                        PdfNumber anoFlag;
-                        anoFlag = widget.GetAsNumber(PdfName.F);
+                        PdfNumber anoFlag = widget.GetAsNumber(PdfName.F);
                         if (anoFlag != null)
                         {
                             // This is the F annotation flags entry. Bit value 128 is Locked.
@@ -339,8 +337,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         PdfDictionary apmk = widget.GetAsDict(PdfName.MK);
                         if (apmk != null)
                         {
-                            PdfNumber ornt;
-                            ornt = apmk.GetAsNumber(PdfName.R);
+                            PdfNumber ornt = apmk.GetAsNumber(PdfName.R);
                             if (ornt != null)
                             {
                                 if (ornt.IntValue == 90)
@@ -361,8 +358,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 }
                             }
 
-                            PdfArray colorarray;
-                            colorarray = apmk.GetAsArray(PdfName.BC);
+                            PdfArray colorarray = apmk.GetAsArray(PdfName.BC);
                             if (colorarray != null && colorarray.Size > 0)
                             {
                                 // MK colour entries are 0..1 floats scaled to 0..255. For example,
@@ -373,13 +369,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 int R = Convert.ToInt32(float.Parse(colorarray[0].ToString(), CultureInfo.InvariantCulture) * 255);
                                 int G = Convert.ToInt32(float.Parse(colorarray[colorarray.Size < 3 ? 0 : 1].ToString(), CultureInfo.InvariantCulture) * 255);
                                 int B = Convert.ToInt32(float.Parse(colorarray[colorarray.Size < 3 ? 0 : 2].ToString(), CultureInfo.InvariantCulture) * 255);
-                                Color BorderColor;
-                                BorderColor = Color.FromArgb(R, G, B);
-                                Style.BorderColor = BorderColor;
+                                Style.BorderColor = Color.FromArgb(R, G, B);
                             }
 
-                            PdfArray backcolorarray;
-                            backcolorarray = apmk.GetAsArray(PdfName.BG);
+                            PdfArray backcolorarray = apmk.GetAsArray(PdfName.BG);
                             if (backcolorarray != null && backcolorarray.Size > 0)
                             {
                                 // This uses the same 0..1 to 0..255 scaling as the border colour,
@@ -387,9 +380,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 int R = Convert.ToInt32(float.Parse(backcolorarray[0].ToString(), CultureInfo.InvariantCulture) * 255);
                                 int G = Convert.ToInt32(float.Parse(backcolorarray[backcolorarray.Size < 3 ? 0 : 1].ToString(), CultureInfo.InvariantCulture) * 255);
                                 int B = Convert.ToInt32(float.Parse(backcolorarray[backcolorarray.Size < 3 ? 0 : 2].ToString(), CultureInfo.InvariantCulture) * 255);
-                                Color FillColor;
-                                FillColor = Color.FromArgb(R, G, B);
-                                Style.FillColor = FillColor;
+                                Style.FillColor = Color.FromArgb(R, G, B);
                             }
                         }
 
@@ -436,9 +427,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                             int R = Convert.ToInt32(float.Parse(charray[3], CultureInfo.InvariantCulture) * 255);
                                             int G = Convert.ToInt32(float.Parse(charray[4], CultureInfo.InvariantCulture) * 255);
                                             int B = Convert.ToInt32(float.Parse(charray[5], CultureInfo.InvariantCulture) * 255);
-                                            Color fontColor;
-                                            fontColor = Color.FromArgb(R, G, B);
-                                            Style.FontColor = fontColor;
+                                            Style.FontColor = Color.FromArgb(R, G, B);
                                         }
                                     }
                                 }
