@@ -270,10 +270,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
             bool FieldExists = false;
             try
             {
-                AcroFields hash = reader.AcroFields;
-                foreach (KeyValuePair<string, AcroFields.Item> kvp in hash.Fields)
+                AcroFields acroFields = reader.AcroFields;
+                foreach (KeyValuePair<string, AcroFields.Item> kvp in acroFields.Fields)
                 {
-                    if (hash.GetFieldType(kvp.Key.ToString()) == AcroFields.FIELD_TYPE_RADIOBUTTON && RadioFieldName == kvp.Key.ToString())
+                    if (acroFields.GetFieldType(kvp.Key) == AcroFields.FIELD_TYPE_RADIOBUTTON && RadioFieldName == kvp.Key)
                     {
                         FieldExists = true;
                     }

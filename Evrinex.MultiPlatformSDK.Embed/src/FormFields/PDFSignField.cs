@@ -593,7 +593,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     _getreadOnlyFormFieldList(_xfa, ReferenceNumber);
                                 }
 
-                                if (lockActionType.ToUpper().ToString() == "/EXCLUDE")
+                                if (lockActionType.ToUpper() == "/EXCLUDE")
                                 {
                                     this._readOnlyFormField.FieldListType = FieldListTypes.Exclude;
                                     _getreadOnlyFormFieldList(_xfa, ReferenceNumber);

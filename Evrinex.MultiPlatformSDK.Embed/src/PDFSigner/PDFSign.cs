@@ -921,7 +921,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
             n0.Rectangle(rect);            
 
             //Set the font and font colour for the signature appearance
-            string fontName = GetFontFaceName(signField.Style.FontFace).ToString();            
+            string fontName = GetFontFaceName(signField.Style.FontFace);            
             // The name must be one of the standard base font names from GetFontFaceName, which
             // FontFactory resolves without an embedded file.
             BaseFont bf = FontFactory.GetFont(fontName).BaseFont;
@@ -1054,7 +1054,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                         // second dot as one piece. For example, "form1.page1.a.b"
                                         // gives "a.b". A name with fewer than two dots throws, and
                                         // the outer catch returns false.
-                                        pdfStamper.AcroFields.SetFieldProperty(names[2].ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
+                                        pdfStamper.AcroFields.SetFieldProperty(names[2], "setfflags", PdfFormField.FF_READ_ONLY, null);
                                     }
                                 }
                                 else
@@ -1126,7 +1126,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                             // The same "after the second dot" rule is applied
                                             // before comparing with the AcroForm key, so XFA-style
                                             // names in the list match plain field keys.
-                                            if (pair.Key.ToString() == names[2].ToString())
+                                            if (pair.Key == names[2])
                                             {
                                                 exclude = true;
                                                 break;
@@ -1135,7 +1135,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
 
                                         if (!exclude)
                                         {
-                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
+                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key, "setfflags", PdfFormField.FF_READ_ONLY, null);
                                         }
 
                                     }
@@ -1147,7 +1147,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                         exclude = false;
                                         for (Int32 index = 0; index < signField.ReadOnlyFormFields.FieldList.Count; index++)
                                         {
-                                            if (pair.Key.ToString() == signField.ReadOnlyFormFields.FieldList[index].ToString())
+                                            if (pair.Key == signField.ReadOnlyFormFields.FieldList[index].ToString())
                                             {
                                                 exclude = true;
                                                 break;
@@ -1156,7 +1156,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
 
                                         if (!exclude)
                                         {
-                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
+                                            pdfStamper.AcroFields.SetFieldProperty(pair.Key, "setfflags", PdfFormField.FF_READ_ONLY, null);
                                         }
                                     }
                                 }
@@ -1207,7 +1207,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                                 }
                                 foreach (KeyValuePair<String, AcroFields.Item> pair in pdfReader.AcroFields.Fields)
                                 {
-                                    pdfStamper.AcroFields.SetFieldProperty(pair.Key.ToString(), "setfflags", PdfFormField.FF_READ_ONLY, null);
+                                    pdfStamper.AcroFields.SetFieldProperty(pair.Key, "setfflags", PdfFormField.FF_READ_ONLY, null);
                                 }
                                 if (pdfStamper != null)
                                 {
@@ -1526,7 +1526,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
             }
             catch (Exception ex)
             {
-                _errorMessage = ex.Message.ToString();
+                _errorMessage = ex.Message;
                 return null;
             }
             finally

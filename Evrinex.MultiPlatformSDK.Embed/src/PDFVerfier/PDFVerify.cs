@@ -398,7 +398,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                 details.SetResult(CertificateVerificationResults.VerificationFailed);
                 // Only the first verification problem is reported in the message; any others are
                 // dropped.
-                string verificationError = verificationExceptions[0].Message.ToString();
+                string verificationError = verificationExceptions[0].Message;
                 details.SetMessage(CERT_VERIFY_RESULT_FAILED + verificationError);
                 return details;
             }
@@ -641,10 +641,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFVerfier
                 string fieldToExtract = null;
                 foreach (KeyValuePair<string, AcroFields.Item> de in _acroFields.Fields)
                 {
-                    revision = _acroFields.GetRevision(de.Key.ToString());
+                    revision = _acroFields.GetRevision(de.Key);
                     if (revision == revisionNo)
                     {
-                        fieldToExtract = de.Key.ToString();
+                        fieldToExtract = de.Key;
                         break;
                     }
                 }
