@@ -636,8 +636,8 @@ namespace pDoc_FormData_Tool
 
         private void GetSignedSignatureInfo(string signedSignatureName)
         {
-            PDFVerify document = new PDFVerify(_pdfDocument);
-            string signerName = document.GetSignerName(signedSignatureName);
+            PDFVerify verifier = new PDFVerify(_pdfDocument);
+            string signerName = verifier.GetSignerName(signedSignatureName);
             signerName = signerName.Trim();
             // The value column holds SIGNED_SIG_SUBITEM, which DrawSubItem matches to draw
             // italics. Renaming the constant changes both the text and the styling.

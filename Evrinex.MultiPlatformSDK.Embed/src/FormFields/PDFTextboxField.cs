@@ -293,7 +293,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     // When no field has this name yet, a new parent field with a single widget is
                     // built. Otherwise a new widget is added to the existing field, so both boxes
                     // share one value.
-                    iTextSharp.text.pdf.AcroFields.Item Fielditm = form.GetFieldItem(Metadata.FieldName);
+                    iTextSharp.text.pdf.AcroFields.Item fieldItem = form.GetFieldItem(Metadata.FieldName);
                     // Metadata coordinates are measured from the top of the page, while PDF user
                     // space starts at the bottom, so both y edges are flipped against the page
                     // height. Example: pageH 792, y 100, h 20 gives corners (x, 692) and (x + w,
@@ -304,7 +304,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     // annotation holds the rectangle and the look. The widget points to the field
                     // through Parent, and the field lists the widget in Kids.
                     iTextSharp.text.pdf.PdfFormField field = iTextSharp.text.pdf.PdfFormField.CreateTextField(pdfStamper.Writer, false, true, 0);
-                    if (Fielditm == null)
+                    if (fieldItem == null)
                     {
                         field.Put(iTextSharp.text.pdf.PdfName.T, new iTextSharp.text.pdf.PdfString(Metadata.FieldName, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
                         field.Put(iTextSharp.text.pdf.PdfName.DV, new iTextSharp.text.pdf.PdfString(_defaultValue, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
@@ -400,18 +400,18 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     else
                     {
                         FieldTypesEx fieldType = _pdfDocument.GetFieldType(Metadata.FieldName);
-                        iTextSharp.text.pdf.PdfAnnotation tempObj = new iTextSharp.text.pdf.PdfAnnotation(pdfStamper.Writer, rect);
+                        iTextSharp.text.pdf.PdfAnnotation newWidget = new iTextSharp.text.pdf.PdfAnnotation(pdfStamper.Writer, rect);
 
-                        tempObj.Put(iTextSharp.text.pdf.PdfName.TYPE, iTextSharp.text.pdf.PdfName.ANNOT);
-                        tempObj.Put(iTextSharp.text.pdf.PdfName.SUBTYPE, iTextSharp.text.pdf.PdfName.WIDGET);
+                        newWidget.Put(iTextSharp.text.pdf.PdfName.TYPE, iTextSharp.text.pdf.PdfName.ANNOT);
+                        newWidget.Put(iTextSharp.text.pdf.PdfName.SUBTYPE, iTextSharp.text.pdf.PdfName.WIDGET);
 
-                        iTextSharp.text.pdf.PdfDictionary fieldValue = Fielditm.GetMerged(0);
+                        iTextSharp.text.pdf.PdfDictionary fieldValue = fieldItem.GetMerged(0);
 
                         // A Parent entry in the merged dictionary means the existing field already
                         // has a separate parent holding its widgets. In that case the flags,
                         // limits and values are written on that parent, and the new widget joins
                         // its Kids.
-                        iTextSharp.text.pdf.PdfDictionary d = fieldValue.GetAsDict(iTextSharp.text.pdf.PdfName.PARENT);
+                        iTextSharp.text.pdf.PdfDictionary parentDict = fieldValue.GetAsDict(iTextSharp.text.pdf.PdfName.PARENT);
 
                         iTextSharp.text.pdf.PdfArray kids = fieldValue.GetAsArray(iTextSharp.text.pdf.PdfName.KIDS);
 
@@ -421,7 +421,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         string strTU = null;
                         int properties = 0;
 
-                        if (d != null)
+                        if (parentDict != null)
                         {
                             if (!_scrollText) { properties += iTextSharp.text.pdf.PdfFormField.FF_DONOTSCROLL; }
                             if (!_multiline && !_scrollText && _combCharacters > 0 && _combCharacters <= 999 && _characterLimit == 0)
@@ -462,7 +462,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     return false;
                                 }
 
-                                d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_characterLimit));
+                                parentDict.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_characterLimit));
                                 _combCharacters = 0;
                             }
                             else if (_combCharacters > 0)
@@ -481,7 +481,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 // The Comb bit joins the flags built above, so ReadOnly, Required,
                                 // Password and DoNotScroll are kept in this branch too.
                                 properties |= iTextSharp.text.pdf.PdfFormField.FF_COMB;
-                                d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
+                                parentDict.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
                             }
 
                             else
@@ -490,47 +490,47 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                                 if (_applyCharLimit)
                                 {
-                                    d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_characterLimit));
+                                    parentDict.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_characterLimit));
                                     _combCharacters = 0;
                                 }
                                 else if (_combCharacters > 0)
                                 {
                                     properties = iTextSharp.text.pdf.PdfFormField.FF_COMB;
-                                    d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
+                                    parentDict.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(_combCharacters));
                                 }
                                 else
                                 {
-                                    d.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(0));
+                                    parentDict.Put(iTextSharp.text.pdf.PdfName.MAXLEN, new iTextSharp.text.pdf.PdfNumber(0));
                                 }
                             }
 
                             fieldVisibiltyC = 0;
-                            tempObj.Flags = SetFieldVisibility(fieldVisibiltyC);
+                            newWidget.Flags = SetFieldVisibility(fieldVisibiltyC);
                             iTextSharp.text.pdf.PdfNumber fflags = new iTextSharp.text.pdf.PdfNumber(properties);
                             // Ff is written twice, first as 0 and then with the computed value.
                             // The final value fully replaces the flags the parent had before.
-                            d.Put(iTextSharp.text.pdf.PdfName.FF, new iTextSharp.text.pdf.PdfNumber(0));
-                            d.Put(iTextSharp.text.pdf.PdfName.FF, new iTextSharp.text.pdf.PdfNumber(properties));
-                            previousVal = (iTextSharp.text.pdf.PdfString)d.Get(iTextSharp.text.pdf.PdfName.DV);//previousDVValue
-                            val = (iTextSharp.text.pdf.PdfString)d.Get(iTextSharp.text.pdf.PdfName.V);
+                            parentDict.Put(iTextSharp.text.pdf.PdfName.FF, new iTextSharp.text.pdf.PdfNumber(0));
+                            parentDict.Put(iTextSharp.text.pdf.PdfName.FF, new iTextSharp.text.pdf.PdfNumber(properties));
+                            previousVal = (iTextSharp.text.pdf.PdfString)parentDict.Get(iTextSharp.text.pdf.PdfName.DV);//previousDVValue
+                            val = (iTextSharp.text.pdf.PdfString)parentDict.Get(iTextSharp.text.pdf.PdfName.V);
 
-                            d.Put(iTextSharp.text.pdf.PdfName.DV, new iTextSharp.text.pdf.PdfString(_defaultValue, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
+                            parentDict.Put(iTextSharp.text.pdf.PdfName.DV, new iTextSharp.text.pdf.PdfString(_defaultValue, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
                             // The current value is replaced by the new default only when the field
                             // has no value or still holds its old default. A value that the user
                             // typed and that differs from the old default is kept, unless the old
                             // default also differs from the new one.
                             if (val == null || val.ToUnicodeString() == previousVal?.ToUnicodeString())
                             {
-                                d.Put(iTextSharp.text.pdf.PdfName.V, new iTextSharp.text.pdf.PdfString(defaultVal, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
+                                parentDict.Put(iTextSharp.text.pdf.PdfName.V, new iTextSharp.text.pdf.PdfString(defaultVal, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
                             }
                             else if (previousVal?.ToUnicodeString() != _defaultValue)
                             {
-                                d.Put(iTextSharp.text.pdf.PdfName.V, new iTextSharp.text.pdf.PdfString(defaultVal, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
+                                parentDict.Put(iTextSharp.text.pdf.PdfName.V, new iTextSharp.text.pdf.PdfString(defaultVal, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
                             }
-                            val = (iTextSharp.text.pdf.PdfString)d.Get(iTextSharp.text.pdf.PdfName.V);
+                            val = (iTextSharp.text.pdf.PdfString)parentDict.Get(iTextSharp.text.pdf.PdfName.V);
                             if (string.IsNullOrEmpty(Metadata.Tooltip))
                             {
-                                fieldTUVal = (iTextSharp.text.pdf.PdfString)d.Get(iTextSharp.text.pdf.PdfName.TU);
+                                fieldTUVal = (iTextSharp.text.pdf.PdfString)parentDict.Get(iTextSharp.text.pdf.PdfName.TU);
                                 if (fieldTUVal != null)
                                 {
                                     strTU = fieldTUVal.ToUnicodeString();
@@ -541,26 +541,26 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 strTU = Metadata.Tooltip;
                             }
 
-                            d.Put(iTextSharp.text.pdf.PdfName.TU, new iTextSharp.text.pdf.PdfString(strTU, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
-                            SetFontSize(ref tempObj, pdfStamper, rect);
+                            parentDict.Put(iTextSharp.text.pdf.PdfName.TU, new iTextSharp.text.pdf.PdfString(strTU, iTextSharp.text.pdf.PdfObject.TEXT_UNICODE));
+                            SetFontSize(ref newWidget, pdfStamper, rect);
 
                             if (Style.FillColor != Color.Empty)
                             {
-                                tempObj.MKBackgroundColor = new iTextSharp.text.BaseColor(Style.FillColor);
+                                newWidget.MKBackgroundColor = new iTextSharp.text.BaseColor(Style.FillColor);
                             }
                             if (Style.BorderColor != Color.Empty)
                             {
-                                tempObj.MKBorderColor = new iTextSharp.text.BaseColor(Style.BorderColor);
+                                newWidget.MKBorderColor = new iTextSharp.text.BaseColor(Style.BorderColor);
                             }
 
-                            SetBorderStyles(ref tempObj);
+                            SetBorderStyles(ref newWidget);
 
-                            tempObj.Put(iTextSharp.text.pdf.PdfName.Q, new iTextSharp.text.pdf.PdfNumber((int)_textAlignOpttions));
-                            tempObj.MKRotation = pdfReader.GetPageRotation(Metadata.PageNumber);
+                            newWidget.Put(iTextSharp.text.pdf.PdfName.Q, new iTextSharp.text.pdf.PdfNumber((int)_textAlignOpttions));
+                            newWidget.MKRotation = pdfReader.GetPageRotation(Metadata.PageNumber);
                             // This appearance uses the field's resulting V, so it matches the text
                             // shown by the widgets that already exist.
                             iTextSharp.text.pdf.PdfAppearance ap = SetFieldAppearance(pdfStamper, rect, properties, val.ToUnicodeString());
-                            tempObj.SetAppearance(iTextSharp.text.pdf.PdfName.N, ap);
+                            newWidget.SetAppearance(iTextSharp.text.pdf.PdfName.N, ap);
                         }
                         else
                         {
@@ -624,7 +624,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             // This is the old field-and-widget dictionary. Its value entries are
                             // read now, before they are removed further down.
-                            iTextSharp.text.pdf.PdfDictionary values = Fielditm.GetValue(0);
+                            iTextSharp.text.pdf.PdfDictionary values = fieldItem.GetValue(0);
 
                             field.DefaultValueAsString = _defaultValue;
                             field.ValueAsString = defaultValue;
@@ -636,30 +636,30 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             iTextSharp.text.pdf.PdfNumber maxLen = fieldValue.GetAsNumber(iTextSharp.text.pdf.PdfName.MAXLEN);
                             iTextSharp.text.pdf.PdfNumber fFlags = fieldValue.GetAsNumber(iTextSharp.text.pdf.PdfName.FF);
 
-                            tempObj.Flags = SetFieldVisibility(fieldVisibiltyC);
-                            SetFontSize(ref tempObj, pdfStamper, rect);
+                            newWidget.Flags = SetFieldVisibility(fieldVisibiltyC);
+                            SetFontSize(ref newWidget, pdfStamper, rect);
                             if (Style.FillColor != Color.Empty)
                             {
-                                tempObj.MKBackgroundColor = new iTextSharp.text.BaseColor(Style.FillColor);
+                                newWidget.MKBackgroundColor = new iTextSharp.text.BaseColor(Style.FillColor);
                             }
                             if (Style.BorderColor != Color.Empty)
                             {
-                                tempObj.MKBorderColor = new iTextSharp.text.BaseColor(Style.BorderColor);
+                                newWidget.MKBorderColor = new iTextSharp.text.BaseColor(Style.BorderColor);
                             }
 
-                            SetBorderStyles(ref tempObj);
-                            tempObj.Put(iTextSharp.text.pdf.PdfName.Q, new iTextSharp.text.pdf.PdfNumber((int)_textAlignOpttions));
+                            SetBorderStyles(ref newWidget);
+                            newWidget.Put(iTextSharp.text.pdf.PdfName.Q, new iTextSharp.text.pdf.PdfNumber((int)_textAlignOpttions));
 
-                            tempObj.MKRotation = pdfReader.GetPageRotation(Metadata.PageNumber);
+                            newWidget.MKRotation = pdfReader.GetPageRotation(Metadata.PageNumber);
                             iTextSharp.text.pdf.PdfAppearance ap = SetFieldAppearance(pdfStamper, rect, fieldProperiesVal, _defaultValue);
                             // Assign the appearance
-                            tempObj.SetAppearance(iTextSharp.text.pdf.PdfName.N, ap);
+                            newWidget.SetAppearance(iTextSharp.text.pdf.PdfName.N, ap);
 
                             iTextSharp.text.pdf.PdfArray pdfarr = new iTextSharp.text.pdf.PdfArray();
                             // The old widget comes first in Kids, so its position and order are
                             // kept, and the new widget follows it.
-                            pdfarr.Add(Fielditm.GetWidgetRef(0));
-                            pdfarr.Add(tempObj.IndirectReference);
+                            pdfarr.Add(fieldItem.GetWidgetRef(0));
+                            pdfarr.Add(newWidget.IndirectReference);
 
                             // Add the widget Kids
                             field.Put(iTextSharp.text.pdf.PdfName.KIDS, pdfarr);
@@ -704,7 +704,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 values.Remove(iTextSharp.text.pdf.PdfName.DV);
                             }
 
-                            tempObj.Put(iTextSharp.text.pdf.PdfName.PARENT, field.IndirectReference);
+                            newWidget.Put(iTextSharp.text.pdf.PdfName.PARENT, field.IndirectReference);
                         }
 
                         if (kids != null)
@@ -737,12 +737,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             // The new widget takes the same Parent as the first existing kid,
                             // which puts it under the same field as its siblings.
-                            kids.Add(tempObj.IndirectReference);
+                            kids.Add(newWidget.IndirectReference);
                             iTextSharp.text.pdf.PdfDictionary obj = kids.GetAsDict(0);
-                            tempObj.Put(iTextSharp.text.pdf.PdfName.PARENT, obj.Get(iTextSharp.text.pdf.PdfName.PARENT));
+                            newWidget.Put(iTextSharp.text.pdf.PdfName.PARENT, obj.Get(iTextSharp.text.pdf.PdfName.PARENT));
                         }
 
-                        pdfStamper.AddAnnotation(tempObj, Metadata.PageNumber);
+                        pdfStamper.AddAnnotation(newWidget, Metadata.PageNumber);
                     }
 
                     // Close writes the whole modified document into the memory stream. ToArray

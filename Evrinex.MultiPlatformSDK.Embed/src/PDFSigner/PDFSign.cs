@@ -1234,14 +1234,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
         /// This method calculates a hash which is returned to be signed by the remote/cloud signer
         /// </summary>
         /// <param name="fieldName">The name of the signature field that holds the signature</param>
-        /// <returns>Hash of content that is to be signed remotely</returns>
+        /// <returns>The prepared PDF document; ContentHash holds the hash of its content that is to be signed remotely</returns>
         public byte[] PreSign(string fieldName)
         {
             _errorMessage = null;
             PdfReader pdfReader = null;
             PdfStamper pdfStamper = null;
             MemoryStream output = null;
-            byte[] contentHash = null;
+            byte[] preparedPdfBytes = null;
             try
             {
                 if (!string.IsNullOrEmpty(fieldName))
@@ -1369,8 +1369,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 {
                     // The signer name defaults to the certificate's simple name, for example its
                     // CN.
-                    X509Certificate2 certified = new X509Certificate2(_certificateInfo.CertificateData);
-                    strName = certified.GetNameInfo(X509NameType.SimpleName, false);
+                    X509Certificate2 certificate = new X509Certificate2(_certificateInfo.CertificateData);
+                    strName = certificate.GetNameInfo(X509NameType.SimpleName, false);
                 }
                 else
                 {
@@ -1520,8 +1520,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                 #endregion
 
                 // set output buffer; PostSign writes the signature into these prepared bytes
-                contentHash = output.ToArray();
-                _pdfDocument.UpdateBytes(contentHash);
+                preparedPdfBytes = output.ToArray();
+                _pdfDocument.UpdateBytes(preparedPdfBytes);
 
             }
             catch (Exception ex)
@@ -1544,7 +1544,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.PDFSigner
                     pdfReader.Close();
                 }
             }
-            return contentHash;
+            return preparedPdfBytes;
         }
 
         /// <summary>
