@@ -386,9 +386,9 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                 // The rotation-aware page size is used so the bounds check works on the page as it
                 // is displayed. For example, a rotated A4 page is checked as 842 × 595.
-                Rectangle getPDFPageRotation = reader.GetPageSizeWithRotation(this.Metadata.PageNumber);
-                pdfHeightWithOrientation = getPDFPageRotation.Top - getPDFPageRotation.Bottom;
-                pdfWidthWithOrientation = getPDFPageRotation.Right - getPDFPageRotation.Left;
+                Rectangle rotatedPageSize = reader.GetPageSizeWithRotation(this.Metadata.PageNumber);
+                pdfHeightWithOrientation = rotatedPageSize.Top - rotatedPageSize.Bottom;
+                pdfWidthWithOrientation = rotatedPageSize.Right - rotatedPageSize.Left;
 
                 //validate position and size are within range of the PDF page sizing...
                 if (posX < 0 || posY < 0 || fldHeight <= 0 || fldWidth <= 0)
@@ -587,7 +587,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             PdfDictionary tmpButtonState = null;
 
 
-                            PdfArray k = new PdfArray();
+                            PdfArray options = new PdfArray();
                             PdfArray currentKids = null;
 
                             String lastAppName = null;
@@ -649,7 +649,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 {
                                     if (key.ToString() != "/Off")
                                     {
-                                        k.Add(new PdfString((key.ToString().Substring(1)), PdfObject.TEXT_UNICODE));
+                                        options.Add(new PdfString((key.ToString().Substring(1)), PdfObject.TEXT_UNICODE));
                                     }
                                 }
 
@@ -659,7 +659,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     currentKids = radioGroup.GetAsArray(PdfName.OPT);
                                     if (currentKids == null)
                                     {
-                                        radioGroup.Put(PdfName.OPT, k);
+                                        radioGroup.Put(PdfName.OPT, options);
                                     }
 
                                     currentKids = radioGroup.GetAsArray(PdfName.OPT);
@@ -956,7 +956,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
                             PdfArray currentKids = null,
                                 kidsArray = merged.GetAsArray(PdfName.KIDS),
-                                k = mergedParent.GetAsArray(PdfName.OPT);
+                                options = mergedParent.GetAsArray(PdfName.OPT);
 
                             if (kidsArray != null)
                             {
@@ -983,7 +983,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             }
                             else
                             {
-                                foreach (PdfString str in k)
+                                foreach (PdfString str in options)
                                 {
                                     if (str.ToString() != "/Off")
                                     {
@@ -1001,7 +1001,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 // Without /Opt, renumbering is needed only when a kid's value
                                 // equals the new export value, or when a later kid repeats the
                                 // first kid's value.
-                                if (k == null)
+                                if (options == null)
                                 {
                                     PdfString firstState = null;
                                     for (int i = 0; i < stateNames.Count(); i++)
@@ -1115,14 +1115,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     // values from /Opt, and then /Opt is removed. For example, /0
                                     // with /Opt [A] becomes /A. It assumes /Opt has at least as
                                     // many entries as /Kids.
-                                    k = mergedParent.GetAsArray(PdfName.OPT);
+                                    options = mergedParent.GetAsArray(PdfName.OPT);
                                     for (int i = 0; i < kidsArray.Size; ++i)
                                     {
                                         tmpKidDict = kidsArray.GetAsDict(i);
                                         tmpButtonState = tmpKidDict.GetAsDict(PdfName.AP);
                                         tmpbutton = tmpButtonState.GetAsDict(PdfName.N);
-                                        string temp = k[i].ToString();
-                                        temp = temp.Substring(temp.IndexOf("/") + 1);
+                                        string optionName = options[i].ToString();
+                                        optionName = optionName.Substring(optionName.IndexOf("/") + 1);
 
                                         foreach (PdfName key in tmpbutton.Keys)
                                         {
@@ -1135,7 +1135,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                                 }
 
                                                 tmpbutton.Remove(key);
-                                                tmpbutton.Put(new PdfName(temp.ToString()), val);
+                                                tmpbutton.Put(new PdfName(optionName), val);
                                                 break;
                                             }
                                         }
@@ -1267,14 +1267,14 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 {
                                     if (_unison)
                                     {
-                                        PdfDictionary getstate = null,
-                                            getAP = null;
+                                        PdfDictionary kidDict = null,
+                                            kidAppearances = null;
 
                                         for (int i = 0; i < kidsArray.Size; ++i)
                                         {
-                                            getstate = kidsArray.GetAsDict(i);
-                                            getAP = getstate.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
-                                            foreach (PdfName key in getAP.Keys)
+                                            kidDict = kidsArray.GetAsDict(i);
+                                            kidAppearances = kidDict.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
+                                            foreach (PdfName key in kidAppearances.Keys)
                                             {
                                                 if (key.ToString() != "/Off")
                                                 {
@@ -1288,12 +1288,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                             // switched off.
                                             if (state == ExportValue)
                                             {
-                                                getstate.Put(PdfName.AS, new PdfName(state));
+                                                kidDict.Put(PdfName.AS, new PdfName(state));
 
                                             }
                                             else
                                             {
-                                                getstate.Put(PdfName.AS, new PdfName("Off"));
+                                                kidDict.Put(PdfName.AS, new PdfName("Off"));
                                             }
                                         }
 
@@ -1328,11 +1328,11 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                         // for comparison.
                                         for (int i = 0; i < kidsArray.Size; ++i)
                                         {
-                                            PdfDictionary getstate = kidsArray.GetAsDict(i);
-                                            PdfDictionary getAP = getstate.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
+                                            PdfDictionary kidDict = kidsArray.GetAsDict(i);
+                                            PdfDictionary kidAppearances = kidDict.GetAsDict(PdfName.AP).GetAsDict(PdfName.N);
 
                                             //get the last appearance on the state key.
-                                            foreach (PdfName key in getAP.Keys)
+                                            foreach (PdfName key in kidAppearances.Keys)
                                             {
                                                 if (key.ToString() != "/Off")
                                                 {
@@ -1348,12 +1348,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                                     {
                                                         mergedParent.Remove(PdfName.DV);
                                                         mergedParent.Put(PdfName.V, new PdfName(_exportValue));
-                                                        getstate.Put(PdfName.AS, new PdfName(_exportValue));
+                                                        kidDict.Put(PdfName.AS, new PdfName(_exportValue));
                                                         radioField.Put(PdfName.AS, new PdfName(_exportValue));
                                                     }
                                                     else
                                                     {
-                                                        getstate.Put(PdfName.AS, new PdfName("Off"));
+                                                        kidDict.Put(PdfName.AS, new PdfName("Off"));
                                                         radioField.Put(PdfName.AS, new PdfName("Off"));
                                                     }
                                                 }
@@ -1361,16 +1361,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                                 {
                                                     mergedParent.Remove(PdfName.DV);
                                                     mergedParent.Remove(PdfName.V);
-                                                    getstate.Put(PdfName.AS, new PdfName("Off"));
+                                                    kidDict.Put(PdfName.AS, new PdfName("Off"));
                                                     radioField.Put(PdfName.AS, new PdfName("Off"));
                                                 }
                                             }
-                                            else if (getstate.Get(PdfName.AS) != null && getstate.Get(PdfName.AS).ToString() != "/Off")
+                                            else if (kidDict.Get(PdfName.AS) != null && kidDict.Get(PdfName.AS).ToString() != "/Off")
                                             {
                                                 // A kid with a different value that is on keeps its
                                                 // state as /V. The new widget starts off.
                                                 mergedParent.Put(PdfName.V, new PdfName(state.Substring(1)));
-                                                getstate.Put(PdfName.AS, new PdfName(state.Substring(1)));
+                                                kidDict.Put(PdfName.AS, new PdfName(state.Substring(1)));
                                                 radioField.Put(PdfName.AS, new PdfName("Off"));
                                             }
                                         }
