@@ -283,39 +283,39 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                     // The list field is created before the branches because both the first-time
                     // case and the no-parent case use it as the new parent field. In the case
                     // where a parent already exists, it is never added to the document.
-                    PdfFormField PdfListField = PdfFormField.CreateList(stamper.Writer, liststrItemName, 0);
+                    PdfFormField listField = PdfFormField.CreateList(stamper.Writer, liststrItemName, 0);
 
                     //Scenario1: for list box field first time
                     if (fieldItem == null)
                     {
-                        PdfListField.Put(PdfName.OPT, arr);
-                        PdfListField.Put(new PdfName("T"), new PdfString(Metadata.FieldName.Trim(), PdfObject.TEXT_UNICODE));
+                        listField.Put(PdfName.OPT, arr);
+                        listField.Put(new PdfName("T"), new PdfString(Metadata.FieldName.Trim(), PdfObject.TEXT_UNICODE));
 
                         if (_allowMultipleSelection)
                         {
-                            PdfListField.SetFieldFlags(PdfFormField.FF_MULTISELECT);
+                            listField.SetFieldFlags(PdfFormField.FF_MULTISELECT);
                         }
 
                         if (Metadata.ReadOnly)
                         {
-                            PdfListField.SetFieldFlags(PdfFormField.FF_READ_ONLY);
+                            listField.SetFieldFlags(PdfFormField.FF_READ_ONLY);
                         }
 
                         if (!string.IsNullOrEmpty(Metadata.Tooltip))
                         {
-                            PdfListField.UserName = Metadata.Tooltip.Trim();
+                            listField.UserName = Metadata.Tooltip.Trim();
                         }
                         if (!string.IsNullOrEmpty(_defaultSelection))
                         {
-                            PdfListField.DefaultValueAsString = _defaultSelection;
-                            PdfListField.ValueAsString = _defaultSelection;
+                            listField.DefaultValueAsString = _defaultSelection;
+                            listField.ValueAsString = _defaultSelection;
                         }
 
                         PdfAnnotation annot = new PdfAnnotation(stamper.Writer, rect);
                         annot.Put(PdfName.TYPE, PdfName.ANNOT);
                         annot.Put(PdfName.SUBTYPE, PdfName.WIDGET);
                         //ChildField Entry: Set to parents indirect reference.
-                        annot.Put(PdfName.PARENT, PdfListField.IndirectReference);
+                        annot.Put(PdfName.PARENT, listField.IndirectReference);
 
                         SetAppearance(ref annot, stamper, rect, liststrItemName);
                         stamper.AddAnnotation(annot, Metadata.PageNumber);
@@ -324,8 +324,8 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         PdfArray kidsArray = new PdfArray();
                         kidsArray.Add(annot.IndirectReference);
 
-                        PdfListField.Put(PdfName.KIDS, kidsArray);
-                        stamper.AddAnnotation(PdfListField, Metadata.PageNumber);
+                        listField.Put(PdfName.KIDS, kidsArray);
+                        stamper.AddAnnotation(listField, Metadata.PageNumber);
                     }
 
                     // Scenario2: An existing List box to which new widget needs to be added given the name.
@@ -385,19 +385,19 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             PdfString strDA = fieldDict.GetAsString(PdfName.DA);
                             if (strDA != null)
                             {
-                                PdfListField.Put(PdfName.DA, strDA);
+                                listField.Put(PdfName.DA, strDA);
                             }
 
-                            PdfListField.Put(new PdfName("T"), new PdfString(Metadata.FieldName, PdfObject.TEXT_UNICODE));
+                            listField.Put(new PdfName("T"), new PdfString(Metadata.FieldName, PdfObject.TEXT_UNICODE));
 
                             if (_allowMultipleSelection)
                             {
-                                PdfListField.SetFieldFlags(PdfFormField.FF_MULTISELECT);
+                                listField.SetFieldFlags(PdfFormField.FF_MULTISELECT);
                             }
 
                             if (Metadata.ReadOnly)
                             {
-                                PdfListField.SetFieldFlags(PdfFormField.FF_READ_ONLY);
+                                listField.SetFieldFlags(PdfFormField.FF_READ_ONLY);
                             }
 
                             PdfArray arrI = new PdfArray();
@@ -412,7 +412,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             {
                                 iIndex = Array.IndexOf(liststrItemName, key);
                                 arrI.Add(new PdfNumber(iIndex));
-                                PdfListField.Put(new PdfName("I"), arrI);
+                                listField.Put(new PdfName("I"), arrI);
                             }
                             else
                             {
@@ -420,16 +420,16 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                 if (iIndex != -1)
                                 {
                                     arrI.Add(new PdfNumber(iIndex));
-                                    PdfListField.Put(new PdfName("I"), arrI);
+                                    listField.Put(new PdfName("I"), arrI);
                                 }
                             }
 
-                            PdfListField.Put(PdfName.OPT, new PdfArray(arr));
+                            listField.Put(PdfName.OPT, new PdfArray(arr));
                             
                             if (!String.IsNullOrEmpty(this._defaultSelection))
                             {
-                                PdfListField.Put(PdfName.DV, new PdfString(this._defaultSelection, PdfObject.TEXT_UNICODE));
-                                PdfListField.Put(PdfName.V, new PdfString(this._defaultSelection, PdfObject.TEXT_UNICODE));
+                                listField.Put(PdfName.DV, new PdfString(this._defaultSelection, PdfObject.TEXT_UNICODE));
+                                listField.Put(PdfName.V, new PdfString(this._defaultSelection, PdfObject.TEXT_UNICODE));
                             }
                             
                             // GetValue(0) returns the widget dictionary itself, not a merged copy,
@@ -442,15 +442,15 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             PdfString valueField = listChildDic.GetAsString(PdfName.V);
                             PdfString defaultField = listChildDic.GetAsString(PdfName.DV);
 
-                            PdfListField.Put(PdfName.TU, new PdfString(Metadata.Tooltip, PdfObject.TEXT_UNICODE));
+                            listField.Put(PdfName.TU, new PdfString(Metadata.Tooltip, PdfObject.TEXT_UNICODE));
 
                             //Build the kids array from the existing widget and the new annotation
                             PdfArray kidsArray = new PdfArray();
                             kidsArray.Add(fieldItem.GetWidgetRef(0));
                             kidsArray.Add(annot.IndirectReference);
 
-                            PdfListField.Put(PdfName.KIDS, kidsArray);
-                            stamper.AddAnnotation(PdfListField, Metadata.PageNumber);
+                            listField.Put(PdfName.KIDS, kidsArray);
+                            stamper.AddAnnotation(listField, Metadata.PageNumber);
 
                             PdfArray rectArray = listChildDic.GetAsArray(PdfName.RECT);
                             // /Rect is parsed through its text form, which always uses "." as the
@@ -477,7 +477,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             // /V, /DV, /Opt, /I) are removed so that they are only inherited from
                             // the new parent. If /T were left on the child, it would count as a
                             // separate field.
-                            listChildDic.Put(PdfName.PARENT, PdfListField.IndirectReference);
+                            listChildDic.Put(PdfName.PARENT, listField.IndirectReference);
                             listChildDic.Remove(PdfName.T);
                             listChildDic.Remove(PdfName.TU);
                             listChildDic.Remove(PdfName.FT);
@@ -503,7 +503,7 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                             listChildDic.Remove(PdfName.OPT);
                             listChildDic.Remove(PdfName.I);
 
-                            annot.Put(PdfName.PARENT, PdfListField.IndirectReference);
+                            annot.Put(PdfName.PARENT, listField.IndirectReference);
                         }
 
                         //CASE 4 : In the rare case that a kids array is already present then we need to add the annot  indirect
@@ -1020,10 +1020,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
             if (!string.IsNullOrEmpty(_defaultSelection))
             {
-                var keyS = _items.FirstOrDefault(x => x.Value == _defaultSelection).Key;
-                if (!string.IsNullOrEmpty(keyS))
+                var defaultSelectionDisplay = _items.FirstOrDefault(x => x.Value == _defaultSelection).Key;
+                if (!string.IsNullOrEmpty(defaultSelectionDisplay))
                 {
-                    originalField.ChoiceSelection = Array.IndexOf(listItemValues, keyS);
+                    originalField.ChoiceSelection = Array.IndexOf(listItemValues, defaultSelectionDisplay);
                 }
                 else
                 {
@@ -1223,10 +1223,10 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
 
             if (!string.IsNullOrEmpty(_defaultSelection))
             {
-                var keyFirst = _items.FirstOrDefault(x => x.Value == _defaultSelection).Key;
-                if (!string.IsNullOrEmpty(keyFirst))
+                var defaultSelectionDisplay = _items.FirstOrDefault(x => x.Value == _defaultSelection).Key;
+                if (!string.IsNullOrEmpty(defaultSelectionDisplay))
                 {
-                    kidField.ChoiceSelection = Array.IndexOf(listItemValues, keyFirst);
+                    kidField.ChoiceSelection = Array.IndexOf(listItemValues, defaultSelectionDisplay);
                 }
                 else
                 {

@@ -527,13 +527,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                         }
 
                         // for getting lock settings from xml...
-                        XfaForm _xfa = new XfaForm(reader);
+                        XfaForm xfaForm = new XfaForm(reader);
                         // XFA forms keep their lock settings in the template XML, and the widget's
                         // Lock dictionary is not consulted for them. AcroForm-only documents use
                         // the Lock dictionary below.
-                        if (_xfa.XfaPresent)
+                        if (xfaForm.XfaPresent)
                         {
-                            IDictionary<String, XmlNode> fieldList = _xfa.TemplateSom.Name2Node;
+                            IDictionary<String, XmlNode> fieldList = xfaForm.TemplateSom.Name2Node;
                             string ReferenceNumber = string.Empty;
                             string lockActionType = string.Empty;
                             if (fieldList != null)
@@ -590,13 +590,13 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
                                     // Include and Exclude also pull the field list from the XFA
                                     // variables entry that the manifest's "use" attribute refers
                                     // to.
-                                    _getreadOnlyFormFieldList(_xfa, ReferenceNumber);
+                                    GetReadOnlyFormFieldList(xfaForm, ReferenceNumber);
                                 }
 
                                 if (lockActionType.ToUpper() == "/EXCLUDE")
                                 {
                                     this._readOnlyFormField.FieldListType = FieldListTypes.Exclude;
-                                    _getreadOnlyFormFieldList(_xfa, ReferenceNumber);
+                                    GetReadOnlyFormFieldList(xfaForm, ReferenceNumber);
                                 }
                             }
                         }
@@ -665,12 +665,12 @@ namespace Evrinex.MultiPlatformSDK.Embed.FormFields
         /// <summary>
         /// Fills the read only field list with the fields of the XFA variables entry with the given reference.
         /// </summary>
-        /// <param name="_xfa"></param>
+        /// <param name="xfaForm"></param>
         /// <param name="ReferenceNumber"></param>
-        private void _getreadOnlyFormFieldList(XfaForm _xfa, string ReferenceNumber)
+        private void GetReadOnlyFormFieldList(XfaForm xfaForm, string ReferenceNumber)
         {
             // Only the first variables element in the XFA DOM is searched.
-            XmlNodeList lockFieldNode = _xfa.DomDocument.GetElementsByTagName("variables");
+            XmlNodeList lockFieldNode = xfaForm.DomDocument.GetElementsByTagName("variables");
             if (lockFieldNode != null)
             {
                 foreach (XmlNode node in lockFieldNode[0].ChildNodes)
